@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+using UnityEngine.AI;
+using Random = UnityEngine.Random;
+
+public class SimpleNavMeshController : MonoBehaviour
+{
+    [SerializeField]
+    private Transform _targeTranform;
+
+    [SerializeField]
+    private NavMeshAgent _agent;
+
+    private NavMeshHit _navHit;
+
+    [SerializeField]
+    private int shift = -1;
+
+    private void Update()
+    {
+        if(!_agent || !_targeTranform)
+        {
+            return;
+        }
+
+        // The mask 1<<shift picks one area bit; the default of -1 shifts by 31 in C#, so it
+        // selects only the top area bit. The search radius is 10 units.
+        if (NavMesh.SamplePosition(_targeTranform.position, out _navHit, 10f, 1<<shift))
+        {
+            _agent.SetDestination(_navHit.position);
+        }
+    }
+}
