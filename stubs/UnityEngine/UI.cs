@@ -1,0 +1,106 @@
+// Stand-in for UnityEngine.UI and UnityEngine.EventSystems: the UI components as data (sprite, colour,
+// fill, text, slider value clamped to its range, toggle state) and Button's onClick, which the host
+// presses with Button.Press(). Nothing is drawn.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public class BaseEventData { }
+    public class PointerEventData : BaseEventData { public Vector2 position { get; set; } }
+    public class UIBehaviour : MonoBehaviour { }
+    public interface ISelectHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler { void OnDeselect(BaseEventData eventData); }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.EventSystems;
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => transform as RectTransform;
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
+    }
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public Sprite sprite { get; set; }
+        public Sprite overrideSprite { get => sprite; set => sprite = value; }
+        public Type type { get; set; }
+        public FillMethod fillMethod { get; set; }
+        float _fill = 1;
+        public float fillAmount { get => _fill; set => _fill = Mathf.Clamp01(value); }
+        public bool preserveAspect { get; set; }
+    }
+    public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
+
+    public class Text : MaskableGraphic
+    {
+        public string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+    }
+
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
+    {
+        public bool interactable { get; set; } = true;
+        public Graphic targetGraphic { get; set; }
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+        public bool IsInteractable() => interactable && isActiveAndEnabled;
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
+        public virtual void Select() => OnSelect(new BaseEventData());
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        /// <summary>Stand-in only: the player's tap, which Unity ignores on a button that is not interactable.</summary>
+        public void Press() { if (IsInteractable()) onClick.Invoke(); }
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        bool _isOn;
+        public bool isOn
+        {
+            get => _isOn;
+            set { if (_isOn == value) return; _isOn = value; onValueChanged.Invoke(value); }
+        }
+        public Graphic graphic { get; set; }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1;
+        public bool wholeNumbers { get; set; }
+        float _value;
+        public float value
+        {
+            get => _value;
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers) v = Mathf.Round(v);
+                if (_value == v) return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
+    }
+
+    public class Canvas : Behaviour { public int sortingOrder { get; set; } }
+    public class CanvasGroup : Behaviour { public float alpha { get; set; } = 1; public bool interactable { get; set; } = true; public bool blocksRaycasts { get; set; } = true; }
+}
