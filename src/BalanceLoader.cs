@@ -1,5 +1,4 @@
 using GALMEZA.Patterns;
-using SmartLocalization;
 using System;
 using System.Collections;
 using System.IO;

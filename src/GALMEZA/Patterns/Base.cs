@@ -85,6 +85,39 @@ namespace GALMEZA.Patterns
             image.color = target;
         }
 
+        /// <summary>
+        /// Downloads the address: progress each frame, then the error or the text.
+        /// </summary>
+        public static IEnumerator WWWLoad(string url, Action<float> progress, Action<string> error, Action<string> data)
+        {
+            return Download(url, progress, error, www => data(www.text));
+        }
+
+        /// <summary>
+        /// Downloads the address: progress each frame, then the error or the bytes.
+        /// </summary>
+        public static IEnumerator WWWLoad(string url, Action<float> progress, Action<string> error, Action<byte[]> data)
+        {
+            return Download(url, progress, error, www => data(www.bytes));
+        }
+
+        static IEnumerator Download(string url, Action<float> progress, Action<string> error, Action<WWW> done)
+        {
+            using (var www = new WWW(url))
+            {
+                while (!www.isDone)
+                {
+                    progress(www.progress);
+                    yield return null;
+                }
+                progress(www.progress);
+                if (string.IsNullOrEmpty(www.error))
+                    done(www);
+                else
+                    error(www.error);
+            }
+        }
+
         public static T StringToEnum<T>(string value)
         {
             return (T)Enum.Parse(typeof(T), value);
