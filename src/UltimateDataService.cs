@@ -58,10 +58,46 @@ public class UltimateDataService
         if (!_cache.TryGetValue(typeof(T), out table))
         {
             Connection.CreateTable<T>();
-            table = Connection.Table<T>().ToList();
+            table = typeof(T).IsValueType ? ReadStructs<T>() : Connection.Table<T>().ToList();
             _cache[typeof(T)] = table;
         }
         return table.Cast<T>();
+    }
+
+    /// <summary>
+    /// sqlite-net fills a row through setter delegates that cannot bind to a struct's properties,
+    /// so a struct's rows are read here column by column.
+    /// </summary>
+    private List<T> ReadStructs<T>() where T : new()
+    {
+        TableMapping map = Connection.GetMapping<T>();
+        var rows = new List<T>();
+        var statement = SQLite3.Prepare2(Connection.Handle, "select * from \"" + map.TableName + "\"");
+        try
+        {
+            while (SQLite3.Step(statement) == SQLite3.Result.Row)
+            {
+                object row = new T();
+                for (int i = 0; i < SQLite3.ColumnCount(statement); i++)
+                {
+                    TableMapping.Column column = map.FindColumn(SQLite3.ColumnName16(statement, i));
+                    SQLite3.ColType type = SQLite3.ColumnType(statement, i);
+                    if (column == null || type == SQLite3.ColType.Null)
+                        continue;
+                    object value = type == SQLite3.ColType.Integer ? SQLite3.ColumnInt64(statement, i)
+                        : type == SQLite3.ColType.Float ? SQLite3.ColumnDouble(statement, i)
+                        : type == SQLite3.ColType.Blob ? (object)SQLite3.ColumnByteArray(statement, i)
+                        : SQLite3.ColumnString(statement, i);
+                    column.SetValue(row, Convert.ChangeType(value, Nullable.GetUnderlyingType(column.ColumnType) ?? column.ColumnType));
+                }
+                rows.Add((T)row);
+            }
+        }
+        finally
+        {
+            SQLite3.Finalize(statement);
+        }
+        return rows;
     }
 
     public IEnumerable<T> GetRecords<T, U>(Func<U, bool> predicate) where T : U, new()
