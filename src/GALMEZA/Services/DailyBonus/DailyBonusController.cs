@@ -123,7 +123,7 @@ namespace GALMEZA.Services.DailyBonus
             _notification.Delete();
             _notification.Create(title: "Take your gift!",
                                  message: "There is something interesting for You!",
-                                 delay: 24 * 60 * 60);
+                                 seconds: 24 * 60 * 60);
 
             AddDay(delta);
         }
