@@ -1,5 +1,4 @@
 using GALMEZA.Patterns;
-using Game.Controllers;
 using UnityEngine;
 
 /// <summary>

@@ -73,7 +73,7 @@ public class WaterManager : MonoBehaviour
 
                     // Tiles are moved only when their target cell changes, which avoids per-frame
                     // transform writes.
-                    if (positionToSpawn[i][j].vector != pos)
+                    if (positionToSpawn[i][j].vector != pos || positionToSpawn[i][j].go == null)
                     {
                         positionToSpawn[i][j].vector = pos;
 

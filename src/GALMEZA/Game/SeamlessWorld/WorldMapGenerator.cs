@@ -1,6 +1,4 @@
-using GALMEZA.Constraints.Pooling;
 using GALMEZA.Game.Environment;
-using GALMEZA.Game.Serialization;
 using System.Collections.Generic;
 using UnityEngine;
 
