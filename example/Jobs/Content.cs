@@ -22,10 +22,10 @@ public static partial class Jobs
         BundlesLoader.OnBundleLoaderInitialized += onInitialized;
         AssetBundleManager.OnDownloadsDone += onDownloaded;
         loader.CallInitialize();
-        Pump(() => initialized != null || PanelText(panel, "_message") == "Cant Load Config.", panel);
+        Pump(() => initialized != null || PanelText(panel, "_message") == "Cant Load Config.", () => DescribePanel(panel));
         Console.WriteLine($"initialized: {initialized?.ToString() ?? "no"}, update required: {loader.IsUpdateRequared}");
         if (initialized == true && loader.IsUpdateRequared && loader.ManifestInited)
-            Pump(() => downloaded != null, panel);
+            Pump(() => downloaded != null, () => DescribePanel(panel));
         Console.WriteLine($"downloads done: {downloaded?.ToString() ?? "none"}, config version: {loader.BundlesConfigVersion}, cached version: {loader.CachedVersion}");
         PrintFiles();
         BundlesLoader.OnBundleLoaderInitialized -= onInitialized;
@@ -43,7 +43,7 @@ public static partial class Jobs
         Action<bool> onLoaded = ok => loaded = ok;
         BalanceLoader.OnBalanceLoaded += onLoaded;
         loader.CallInitialize();
-        Pump(() => loaded != null, panel);
+        Pump(() => loaded != null, () => DescribePanel(panel));
         Console.WriteLine($"balance loaded: {loaded?.ToString() ?? "no"}, cached version: {PlayerPrefs.GetInt(BalanceLoader.DOWNLOADED_CONFIG_VERSION_KEY)}");
         PrintFiles();
         BalanceLoader.OnBalanceLoaded -= onLoaded;
@@ -60,7 +60,7 @@ public static partial class Jobs
         Action<bool> onInitialized = connected => initialized = connected;
         LoginManager.OnLoginManagerInitialized += onInitialized;
         manager.CallInitialize();
-        Pump(() => initialized != null || PanelText(panel, "_message") == "Cant Load Config.", panel);
+        Pump(() => initialized != null || PanelText(panel, "_message") == "Cant Load Config.", () => DescribePanel(panel));
         Console.WriteLine($"login manager initialized: {initialized?.ToString() ?? "no"}, config version: {manager.BundlesConfigVersion}");
         PrintFiles();
         LoginManager.OnLoginManagerInitialized -= onInitialized;
@@ -107,14 +107,14 @@ public static partial class Jobs
         $"offline {((GameObject)EngineHost.GetField(panel, "_offline")).activeSelf}";
 
     /// <summary>Steps frames in real time (downloads run on worker threads) until the condition holds or the
-    /// seconds pass; prints the panel each time it changes.</summary>
-    public static bool Pump(Func<bool> until, UpdateDataUIController panel = null, float seconds = 15)
+    /// seconds pass; prints the description each time it changes.</summary>
+    public static bool Pump(Func<bool> until, Func<string> describe = null, float seconds = 15)
     {
         var clock = Stopwatch.StartNew();
         string shown = null;
         while (true)
         {
-            if (panel != null && DescribePanel(panel) != shown) Console.WriteLine(shown = DescribePanel(panel));
+            if (describe != null && describe() != shown) Console.WriteLine(shown = describe());
             if (until()) return true;
             if (clock.Elapsed.TotalSeconds > seconds) return false;
             EngineHost.Step();

@@ -13,18 +13,18 @@ namespace Game.Tests
     public static class ContentServer
     {
         /// <summary>Makes ServerManager.ActiveServer the folder. The bundle config (this version) lists the base
-        /// bundle, which depends on bundle + "x" and holds the scene; the balance config lists the files.
+        /// bundle, which depends on bundle + "x" and holds the scene (if any); the balance config lists the files.
         /// Bundle names are unique per test: the bundle manager keeps its bundles for the whole process.</summary>
-        public static string Write(string folder, int version, string bundle, string scene = "GameScene", params string[] balanceFiles)
+        public static string Write(string folder, int version, string bundle, string scene = null, params string[] balanceFiles)
         {
             ServerManager.ActiveServer = new Uri(folder).AbsoluteUri;
             string bundles = Dir(folder, BundlesLoader.FINAL_BUNDLES_PATH), balance = Dir(folder, BalanceLoader.FINAL_BALANCE_PATH);
             File.WriteAllText(bundles + "BundlesConfig.txt", JsonUtility.ToJson(new BundlesConfig
             {
-                version = version, Size = "12.5", BaseBundles = new[] { bundle }, PossibleScenes = new[] { new Pair(scene, bundle) }
+                version = version, Size = "12.5", BaseBundles = new[] { bundle }, PossibleScenes = scene == null ? new Pair[0] : new[] { new Pair(scene, bundle) }
             }));
             File.WriteAllText(bundles + "Android", $"{{\"name\": \"Android\", \"bundles\": {{\"{bundle}\": [\"{bundle}x\"]}}}}");
-            File.WriteAllText(bundles + bundle, $"{{\"name\": \"{bundle}\", \"scenes\": [\"{scene}\"]}}");
+            File.WriteAllText(bundles + bundle, $"{{\"name\": \"{bundle}\", \"scenes\": [{(scene == null ? "" : "\"" + scene + "\"")}]}}");
             File.WriteAllText(bundles + bundle + "x", $"{{\"name\": \"{bundle}x\"}}");
             File.WriteAllText(balance + "BalanceConfig.txt", JsonUtility.ToJson(new BalanceConfig { version = version, BalanceFiles = balanceFiles }));
             foreach (var file in balanceFiles) File.WriteAllText(balance + Path.GetFileName(file), "data of " + file);
@@ -163,7 +163,7 @@ namespace Game.Tests
         [Fact]
         public void BalanceSavesTheListedFilesAndTheVersion()
         {
-            ContentServer.Write(_server, 3, _bundle, "GameScene", "BalanceUltimate.db");
+            ContentServer.Write(_server, 3, _bundle, null, "BalanceUltimate.db");
 
             Assert.True(LoadBalance(out var panel));
 
@@ -175,7 +175,7 @@ namespace Game.Tests
         [Fact]
         public void BalanceSkipsAFileNameOutsideTheDataFolder()
         {
-            ContentServer.Write(_server, 3, _bundle, "GameScene", "../outside.db", "ok.db");
+            ContentServer.Write(_server, 3, _bundle, null, "../outside.db", "ok.db");
 
             Assert.True(LoadBalance(out _));
 

@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using GALMEZA.Reusable.SceneLoader;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static partial class Jobs
+{
+    /// <summary>scenes [server]: BundlesLoader starts, then SceneLoader loads MenuScene and then GameScene (only in
+    /// a bundle on the server), with the scenes SceneLoaderReferencies adds.</summary>
+    public static void Scenes(string[] args)
+    {
+        if (!UseServer(args)) return;
+        RegisterGameScenes();
+        BundlesLoader loader = null;
+        EngineHost.Build(() => loader = BuildLoader<BundlesLoader>(BuildUpdatePanel()));
+        loader.CallInitialize();
+        UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => Console.WriteLine("scene loaded: " + scene.name);
+        SceneManager.sceneLoaded += onLoaded;
+        foreach (var scene in new[] { "MenuScene", "GameScene" })
+        {
+            bool done = false;
+            Console.WriteLine("SceneLoader.Loading " + scene);
+            loader.StartCoroutine(SceneLoader.Loading(scene, () => done = true));
+            if (!Pump(() => done && !SceneLoader.IsActive, DescribeSceneLoader)) Console.WriteLine(scene + " did not load");
+        }
+        SceneManager.sceneLoaded -= onLoaded;
+    }
+
+    static string DescribeSceneLoader()
+    {
+        var loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
+        if (loader == null) return "loadingScene not loaded";
+        var panel = (GameObject)EngineHost.GetField(loader, "Panel");
+        return $"loading panel {(panel.activeSelf ? "shown" : "hidden")}, progress {loader.loadingProgress.value:F2}, " +
+               $"queue [{string.Join(", ", loader._scenesToLoad.Select(e => e.sceneName))}]";
+    }
+
+    /// <summary>The game's scenes as the build holds them: MenuScene, Weather, GlobalMap, UseManager and loadingScene
+    /// (SceneLoader with its panel and progress slider, SceneLoaderReferencies); GameScene only in a bundle.</summary>
+    public static void RegisterGameScenes()
+    {
+        foreach (var name in new[] { "MenuScene", "Weather", "GlobalMap", "UseManager" })
+            EngineHost.RegisterScene(name, () => new GameObject(name));
+        EngineHost.RegisterScene("GameScene", () => new GameObject("GameScene"), inBuild: false);
+        EngineHost.RegisterScene(SceneLoader.Name, () =>
+        {
+            var sceneLoader = new GameObject("SceneLoader").AddComponent<SceneLoader>();
+            var panel = new GameObject("Panel");
+            panel.transform.SetParent(sceneLoader.transform);
+            EngineHost.SetField(sceneLoader, "Panel", panel);
+            sceneLoader.loadingProgress = new GameObject("Progress").AddComponent<Slider>();
+            sceneLoader.loadingProgress.transform.SetParent(panel.transform);
+            new GameObject("SceneLoaderReferencies").AddComponent<SceneLoaderReferencies>();
+        });
+    }
+}
