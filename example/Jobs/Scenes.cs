@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 public static partial class Jobs
 {
-    /// <summary>scenes [server]: BundlesLoader starts, then SceneLoader loads MenuScene and then GameScene (only in
+    /// <summary>scenes [server]: BundlesLoader initializes, then SceneLoader loads MenuScene and then GameScene (only in
     /// a bundle on the server), with the scenes SceneLoaderReferencies adds.</summary>
     public static void Scenes(string[] args)
     {
@@ -16,7 +16,12 @@ public static partial class Jobs
         RegisterGameScenes();
         BundlesLoader loader = null;
         EngineHost.Build(() => loader = BuildLoader<BundlesLoader>(BuildUpdatePanel()));
+        bool initialized = false;
+        Action<bool> onInitialized = _ => initialized = true;
+        BundlesLoader.OnBundleLoaderInitialized += onInitialized;
         loader.CallInitialize();
+        Pump(() => initialized);
+        BundlesLoader.OnBundleLoaderInitialized -= onInitialized;
         UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => Console.WriteLine("scene loaded: " + scene.name);
         SceneManager.sceneLoaded += onLoaded;
         foreach (var scene in new[] { "MenuScene", "GameScene" })
