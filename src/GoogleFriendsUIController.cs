@@ -1,5 +1,4 @@
 using UnityEngine;
-using SA.Common.Models;
 using SA.Common.Pattern;
 using GALMEZA.Game;
 using GALMEZA.Portable.Singletons;
