@@ -58,9 +58,9 @@ public class BinSaveToFile
     {
         get
         {
-            if (_currentRecords == null)
+            if (_currentRecords == null && File.Exists(FilePath))
             {
-                // A failed cast or empty file falls back to an empty table below, so callers never
+                // A missing file, failed cast or empty file falls back to an empty table below, so callers never
                 // see null.
                 _currentRecords = Load() as Hashtable;
             }

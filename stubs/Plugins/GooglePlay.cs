@@ -1,7 +1,10 @@
-// Stand-in for the Android Native plug-in's Play Games part: sign-in, the player, friends, game requests.
-// What Google's side and the device would give comes from the host (AndroidHost); answers come a frame later.
+// Stand-in for the Android Native plug-in's Play Games part: sign-in, the player, friends, game requests and
+// saved-game snapshots (files in a folder standing for the cloud). What Google's side and the device would give
+// comes from the host (AndroidHost); answers come a frame later.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using SA.Common.Pattern;
 using UnityEngine;
 
@@ -23,6 +26,10 @@ public static class AndroidHost
     public static List<GooglePlayerTemplate> Friends = new List<GooglePlayerTemplate>();
     /// <summary>The button the player taps in a dialog.</summary>
     public static AndroidDialogResult DialogAnswer = AndroidDialogResult.YES;
+    /// <summary>The folder standing for the cloud's saved games: a folder per snapshot title
+    /// (setting PLAY_GAMES_CLOUD_PATH; default PlayGamesCloud in the persistent data folder).</summary>
+    public static string CloudFolder =>
+        Environment.GetEnvironmentVariable("PLAY_GAMES_CLOUD_PATH") ?? Path.Combine(Application.persistentDataPath, "PlayGamesCloud");
 
     /// <summary>Signs out and forgets the host's choices.</summary>
     public static void Reset()
@@ -151,4 +158,83 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
         Debug.Log($"[PlayGames] request sent: {type}, {requestLifetimeDays} day(s), \"{description}\", payload {playload}");
 
     public void ShowRequestsAccepDialog() => Debug.Log("[PlayGames] requests inbox shown");
+}
+
+public class GP_SnapshotMeta
+{
+    public string Title { get; set; }
+    public string Description { get; set; }
+    public string CoverImageUrl { get; set; } = "";
+    public long LastModifiedTimestamp { get; set; }
+}
+
+public class GP_Snapshot
+{
+    public GP_SnapshotMeta meta { get; set; }
+    public byte[] bytes { get; set; }
+}
+
+public class GP_SpanshotLoadResult : GooglePlayResult
+{
+    public GP_Snapshot Snapshot { get; }
+    public bool isSuccess => IsSucceeded;
+    public GP_SpanshotLoadResult(GP_Snapshot snapshot, string message) : base(snapshot != null, message) { Snapshot = snapshot; }
+}
+
+/// <summary>Saved games of the signed-in player; signed out, every call fails.</summary>
+public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager>
+{
+    public static event Action<GP_SpanshotLoadResult> ActionGameSaveResult;
+    public static event Action<GP_SpanshotLoadResult> ActionGameSaveLoaded;
+    public static event Action<GooglePlayResult> ActionAvailableGameSavesLoaded;
+
+    public List<GP_SnapshotMeta> AvailableGameSaves { get; private set; } = new List<GP_SnapshotMeta>();
+
+    static bool SignedIn => GooglePlayConnection.Instance.IsConnected;
+    static string Folder(string title) => Path.Combine(AndroidHost.CloudFolder, title);
+
+    static GP_Snapshot Read(string title)
+    {
+        string data = Path.Combine(Folder(title), "data");
+        if (!File.Exists(data)) return null;
+        var meta = new GP_SnapshotMeta
+        {
+            Title = title,
+            Description = File.ReadAllText(Path.Combine(Folder(title), "description")),
+            LastModifiedTimestamp = new DateTimeOffset(File.GetLastWriteTimeUtc(data)).ToUnixTimeMilliseconds()
+        };
+        return new GP_Snapshot { meta = meta, bytes = File.ReadAllBytes(data) };
+    }
+
+    /// <summary>Play Games' saved-games screen: lists the snapshots' titles.</summary>
+    public void ShowSavedGamesUI(string title, int maxNumberOfSavedGamesToShow, bool allowAddButton, bool allowDelete) =>
+        Debug.Log($"[PlayGames] {title}: " + string.Join(", ", AvailableGameSaves.Take(maxNumberOfSavedGamesToShow).Select(m => m.Title)));
+
+    /// <summary>Writes (or overwrites) the snapshot with this title; the cover image is not kept.</summary>
+    public void CreateNewSnapshot(string name, string description, Texture2D coverImage, byte[] data, long playedTime) => StartCoroutine(Later(() =>
+    {
+        if (SignedIn)
+        {
+            Directory.CreateDirectory(Folder(name));
+            File.WriteAllBytes(Path.Combine(Folder(name), "data"), data);
+            File.WriteAllText(Path.Combine(Folder(name), "description"), description);
+        }
+        var snapshot = SignedIn ? Read(name) : null;
+        ActionGameSaveResult?.Invoke(new GP_SpanshotLoadResult(snapshot, snapshot != null ? "Saved " + name : "Not signed in"));
+    }));
+
+    public void LoadSpanshotByName(string name) => StartCoroutine(Later(() =>
+    {
+        var snapshot = SignedIn ? Read(name) : null;
+        ActionGameSaveLoaded?.Invoke(new GP_SpanshotLoadResult(snapshot, snapshot != null ? "Loaded " + name : "No snapshot " + name));
+    }));
+
+    public void LoadAvailableSavedGames() => StartCoroutine(Later(() =>
+    {
+        if (SignedIn)
+            AvailableGameSaves = Directory.Exists(AndroidHost.CloudFolder)
+                ? Directory.GetDirectories(AndroidHost.CloudFolder).OrderBy(d => d).Select(d => Read(Path.GetFileName(d))?.meta).Where(m => m != null).ToList()
+                : new List<GP_SnapshotMeta>();
+        ActionAvailableGameSavesLoaded?.Invoke(new GooglePlayResult(SignedIn, SignedIn ? "Loaded" : "Not signed in"));
+    }));
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using GALMEZA.Portable.Singletons;
-using UnityEngine.SocialPlatforms;
 using UnityEngine;
 using GALMEZA.Portable.UI;
 
@@ -103,9 +102,8 @@ namespace GALMEZA.Services.Cloud
 
         private void WriteData(GP_SpanshotLoadResult result)
         {
-            // The file name is the snapshot title placed under persistentDataPath, so titles must
-            // match the expected local file names.
-            File.WriteAllBytes(Application.persistentDataPath + "/" + result.Snapshot.meta.Title, result.Snapshot.bytes);
+            // Written back to the local file that the snapshot's title stands for in saveFiles.
+            File.WriteAllBytes(saveFiles[result.Snapshot.meta.Title], result.Snapshot.bytes);
             Debug.Log("[ServerSavesLoader] Fetching data complete.");
             if (uiController)
             {
