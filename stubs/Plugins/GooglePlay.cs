@@ -95,8 +95,8 @@ public class GooglePlayConnection : Singleton<GooglePlayConnection>
         State = GPConnectionState.STATE_CONNECTING;
         StartCoroutine(Later(() =>
         {
-            int code = AndroidHost.SignInFailCode != 0 ? AndroidHost.SignInFailCode : accountName == null ? 4 : 0;
             if (State != GPConnectionState.STATE_CONNECTING) return;
+            int code = AndroidHost.SignInFailCode != 0 ? AndroidHost.SignInFailCode : accountName == null ? 4 : 0;
             State = code == 0 ? GPConnectionState.STATE_CONNECTED : GPConnectionState.STATE_DISCONNECTED;
             if (code == 0)
             {
