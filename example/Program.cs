@@ -11,6 +11,7 @@ public static class Program
     public static int Main(string[] args)
     {
         var jobs = typeof(Jobs).GetMethods(BindingFlags.Public | BindingFlags.Static)
+            .Where(m => m.ReturnType == typeof(void) && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(new[] { typeof(string[]) }))
             .ToDictionary(m => m.Name.ToLowerInvariant());
         if (args.Length == 0 || !jobs.TryGetValue(args[0].ToLowerInvariant(), out var job))
         {
