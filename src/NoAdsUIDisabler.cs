@@ -8,18 +8,18 @@ using GALMEZA.Plugins.Advertise.Appodeal;
 public class NoAdsUIDisabler: MonoBehaviour {
 
     /// <summary>
-    /// Start applies the stored state; OnEnable alone cannot, because a hidden object is only
-    /// re-enabled through the event.
+    /// Start applies the stored state; the event, heard from Awake to OnDestroy, re-enables a
+    /// hidden object.
     /// </summary>
     private void Start() {        
         SetActiveUI(AdvertiseManager.IsAdsDisabled);
     }
 
-    private void OnEnable() {
+    private void Awake() {
         AdvertiseManager.OnAdsDisableChange += SetActiveUI;
     }
 
-    private void OnDisable() {
+    private void OnDestroy() {
         AdvertiseManager.OnAdsDisableChange -= SetActiveUI;
     }
 

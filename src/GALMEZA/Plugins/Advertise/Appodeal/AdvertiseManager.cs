@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Linq;
-using GALMEZA.Game.Quests;
 using UnityEngine.Events;
-using GALMEZA.Game.Prizes;
 
 namespace GALMEZA.Plugins.Advertise.Appodeal {
     using Appodeal = AppodealAds.Unity.Api.Appodeal;
