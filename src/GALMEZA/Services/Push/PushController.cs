@@ -20,7 +20,7 @@ namespace GALMEZA.Services.Push
             {
                 if (remoteBehavior == null)
                 {
-                    remoteBehavior = new GCMRemote(OnRemoteMsgRecieved);
+                    remoteBehavior = new FirebaseRemoteBehavior(OnRemoteMsgRecieved);
                     return remoteBehavior;
                 }
                 else

@@ -108,6 +108,7 @@ namespace GALMEZA.Services.Push.Behaviors
             }
 
             RemoteData _message = new RemoteData(e.Message.MessageId, title, body, _data);
+            _recievedCallback(new List<RemoteData> { _message });
         }
 
         public void Dispose()
