@@ -12,24 +12,12 @@ public class LocalNotificationTemplate
     public DateTime FireDate;
 }
 
-public class AndroidNotificationManager : MonoBehaviour
+public class AndroidNotificationManager : SA.Common.Pattern.Singleton<AndroidNotificationManager>
 {
     const string LastIdKey = "AndroidNotificationManager_LastId";
-    static AndroidNotificationManager _instance;
 
     /// <summary>Stand-in only: the notifications scheduled and not cancelled (the device's list).</summary>
     public readonly List<LocalNotificationTemplate> Scheduled = new List<LocalNotificationTemplate>();
-
-    /// <summary>The one manager, found or made on first use (the plug-in's singleton base does this).</summary>
-    public static AndroidNotificationManager Instance
-    {
-        get
-        {
-            if (_instance == null) _instance = FindObjectOfType<AndroidNotificationManager>();
-            if (_instance == null) _instance = new GameObject("AndroidNotificationManager").AddComponent<AndroidNotificationManager>();
-            return _instance;
-        }
-    }
 
     public int ScheduleLocalNotification(string title, string message, int seconds)
     {

@@ -27,7 +27,11 @@ namespace Game.Tests
         public override void Dispose()
         {
             PushController.OnRemoteMessageRecievedEvent -= _onMessage;
-            if (_push) Jobs.StopRemote(_push);
+            if (_push)
+            {
+                Jobs.StopRemote(_push);
+                _push.CancelLocalPushes();
+            }
             FirebaseRemoteConfig.PublishedValuesFile = null;
             base.Dispose();
         }
