@@ -7,13 +7,13 @@ using Appodeal = AppodealAds.Unity.Api.Appodeal;
 public static partial class Jobs
 {
     /// <summary>The objects of a scene with ads: the manager, a "watch video" button with its
-    /// AdvertiseCaller, a no-ads marker and the error dialog.</summary>
+    /// AdvertiseCaller, the no-ads button (hidden while ads are off) and the error dialog.</summary>
     public class AdsScene
     {
         public AdvertiseManager Manager;
         public AdvertiseCaller Caller;
         public Button WatchButton;
-        public GameObject NoAdsMarker;
+        public GameObject NoAdsButton;
         public ErrorDialog Dialog;
         public GameObject DialogPanel;
         public Text DialogText;
@@ -32,8 +32,8 @@ public static partial class Jobs
         EngineHost.SetField(s.Caller, "_reward", reward);
         s.WatchButton.onClick.AddListener(s.Caller.Call);
 
-        s.NoAdsMarker = new GameObject("AdsBanner");
-        s.NoAdsMarker.AddComponent<NoAdsUIDisabler>();
+        s.NoAdsButton = new GameObject("NoAdsButton", typeof(Button));
+        s.NoAdsButton.AddComponent<NoAdsUIDisabler>();
 
         s.Dialog = new GameObject("ErrorDialog").AddComponent<ErrorDialog>();
         s.DialogPanel = new GameObject("Panel");
@@ -62,7 +62,7 @@ public static partial class Jobs
             $"> wallet SOFT={Wallet.GetCurrency("SOFT")} queued reward={RewardedAdListener.HaveRewardCallback()} " +
             $"pending shows={string.Join(",", Array.ConvertAll(AdvertiseManager.AdsListeners, l => l.GetType().Name + ":" + l.CountAdsToShow))} " +
             $"ads disabled={AdvertiseManager.IsAdsDisabled} (stored {SafePlayerPrefs.GetInt(AdvertiseManager.IS_ADS_DISABLED_KEY, 0)}) " +
-            $"ad marker shown={s.NoAdsMarker.activeSelf} dialog={(s.DialogPanel.activeSelf ? "\"" + s.DialogText.text + "\"" : "hidden")}");
+            $"no-ads button shown={s.NoAdsButton.activeSelf} dialog={(s.DialogPanel.activeSelf ? "\"" + s.DialogText.text + "\"" : "hidden")}");
         Action<string> say = text => Console.WriteLine("== " + text);
         state();
         switch (mode)
@@ -103,13 +103,13 @@ public static partial class Jobs
                 s.Manager.RequestAds(Appodeal.INTERSTITIAL, AdvertiseManager.ShowFailBehavior.ShowOnLoad);
                 s.Manager.RequestAds(Appodeal.INTERSTITIAL, AdvertiseManager.ShowFailBehavior.ShowOnLoad); state();
                 Appodeal.NoFill = false;
-                say("ads turned off");
+                say("AdvertiseManager.IsAdsDisabled = true");
                 AdvertiseManager.IsAdsDisabled = true; state();
                 say("RequestAds(INTERSTITIAL, ShowOnLoad) while off");
                 s.Manager.RequestAds(Appodeal.INTERSTITIAL, AdvertiseManager.ShowFailBehavior.ShowOnLoad); state();
                 say("press watch video while off");
                 s.WatchButton.Press(); state();
-                say("ads turned on");
+                say("AdvertiseManager.IsAdsDisabled = false");
                 AdvertiseManager.IsAdsDisabled = false; state();
                 break;
             case "resume":

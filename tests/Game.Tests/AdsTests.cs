@@ -79,7 +79,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AdsOffIsStoredHidesTheMarkerAndLetsOnlyAWaitingRewardThrough()
+        public void AdsOffIsStoredHidesTheButtonAndLetsOnlyAWaitingRewardThrough()
         {
             var changes = new List<bool>();
             Action<bool> onChange = changes.Add;
@@ -92,13 +92,13 @@ namespace Game.Tests
 
             AdvertiseManager.IsAdsDisabled = true;
             Assert.Equal(1, SafePlayerPrefs.GetInt(AdvertiseManager.IS_ADS_DISABLED_KEY, 0));
-            Assert.False(_s.NoAdsMarker.activeSelf);
+            Assert.False(_s.NoAdsButton.activeSelf);
             Assert.Equal(0, AdvertiseManager.AdsListeners[2].CountAdsToShow);
             _s.WatchButton.Press();
             Assert.Equal(100, Wallet.GetCurrency("SOFT"));
 
             AdvertiseManager.IsAdsDisabled = false;
-            Assert.True(_s.NoAdsMarker.activeSelf);
+            Assert.True(_s.NoAdsButton.activeSelf);
             AdvertiseManager.OnAdsDisableChange -= onChange;
             Assert.Equal(new[] { true, false }, changes);
 
