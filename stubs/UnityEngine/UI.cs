@@ -52,8 +52,10 @@ namespace UnityEngine.UI
         public Graphic targetGraphic { get; set; }
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public bool IsInteractable() => interactable && isActiveAndEnabled;
-        public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
+        /// <summary>Stand-in only: shown as selected (from OnSelect until OnDeselect).</summary>
+        public bool IsSelected { get; private set; }
+        public virtual void OnSelect(BaseEventData eventData) => IsSelected = true;
+        public virtual void OnDeselect(BaseEventData eventData) => IsSelected = false;
         public virtual void Select() => OnSelect(new BaseEventData());
     }
 

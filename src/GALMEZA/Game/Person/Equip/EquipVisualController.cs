@@ -64,6 +64,7 @@ namespace GALMEZA.Game.Person.Equip
                 // The old model goes back to the pool before any new spawn, so at most one model
                 // is in the hand.
                 AutoSingletonMonoBehaviour<SmartPool>.Instance.Despawn(_weaponEquiped);
+                _weaponEquiped = null;
             }
             if (weapon == null)
             {

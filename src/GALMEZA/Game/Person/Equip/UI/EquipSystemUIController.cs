@@ -7,7 +7,6 @@ using GALMEZA.Portable;
 using GALMEZA.Portable.Singletons;
 using GALMEZA.Portable.UI;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace GALMEZA.Game.Person.Equip.UI

@@ -1,0 +1,9 @@
+namespace GALMEZA.Game.Enums
+{
+    /// <summary>
+    /// Marks an inventory slot of the UI.
+    /// </summary>
+    public interface ISlot
+    {
+    }
+}
