@@ -3,8 +3,7 @@ using GALMEZA.Portable.Singletons;
 using UnityEngine;
 
 /// <summary>
-/// The player's settings, kept in PlayerPrefs for the next run and applied to the listener's volume
-/// and the quality level.
+/// The player's settings, kept in PlayerPrefs for the next run.
 /// </summary>
 public class SettingsController : AutoSingletonMonoBehaviour<SettingsController>
 {
@@ -23,19 +22,15 @@ public class SettingsController : AutoSingletonMonoBehaviour<SettingsController>
     /// </summary>
     public Settings SettingsDefault => JsonUtility.FromJson<Settings>(PlayerPrefs.GetString("Settings")) ?? new Settings();
 
-    protected override void OnAwake() => Save(SettingsDefault);
-
     public void SetSound(bool isOn) => Save(SettingsDefault, s => s.Sound = isOn);
     public void SetSensitivity(int value) => Save(SettingsDefault, s => s.Sensitivity = value);
     public void SetSettings(int quality) => Save(SettingsDefault, s => s.GraphicsQuality = quality);
-    public void SetDefaults() => Save(new Settings());
+    public void SetDefaults() => Save(new Settings(), s => { });
 
-    void Save(Settings settings, Action<Settings> change = null)
+    void Save(Settings settings, Action<Settings> change)
     {
-        change?.Invoke(settings);
+        change(settings);
         PlayerPrefs.SetString("Settings", JsonUtility.ToJson(settings));
         PlayerPrefs.Save();
-        AudioListener.volume = settings.Sound ? 1 : 0;
-        QualitySettings.SetQualityLevel(settings.GraphicsQuality, true);
     }
 }

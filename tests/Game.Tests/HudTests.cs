@@ -7,7 +7,6 @@ using GALMEZA.Game.Person;
 using GALMEZA.Game.Person.Equip;
 using GALMEZA.Game.Person.Equip.UI;
 using GALMEZA.Game.UI;
-using GALMEZA.Portable.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -31,7 +30,7 @@ namespace Game.Tests
         {
             var armours = BuildEquip();
             var errors = new List<string>();
-            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Error) errors.Add(text); };
+            Application.LogCallback log = (text, trace, type) => errors.Add(text);
             Application.logMessageReceived += log;
             _equip.EquipItem(armours[1], new InventoryRecord { Id = 2, Name = "Arrows", EquipedCount = 12, Durability = 80 });
             _equip.EquipItem(armours[2], new InventoryRecord { Id = 3, Name = "Boots", EquipedCount = 1, Durability = 50 });
@@ -39,7 +38,7 @@ namespace Game.Tests
             var body = Jobs.EquipSlot(_screen, EquipReference.Body);
             Assert.Equal("Arrows", body.SlotImage.sprite.name);
             Assert.Equal("12", body.GetComponentInChildren<Text>().text);
-            Assert.Contains(errors, e => e.Contains("Reference Slot Not Found. Feet"));
+            Assert.Contains("Cant Show On Interface. Reference Slot Not Found. Feet", errors);
 
             body._button.Press();
             Assert.DoesNotContain(_equip.EquipedItems.Keys, x => x.EquipReference == EquipReference.Body);
@@ -172,40 +171,42 @@ namespace Game.Tests
             Assert.False(name.enabled);
         }
 
-        SettingsUIController BuildSettings()
+        SettingsUIController _ui;
+
+        T Control<T>(string name)
         {
-            SettingsUIController ui = null;
-            EngineHost.Build(() => ui = Jobs.BuildSettings());
-            return ui;
+            if (!_ui)
+            {
+                GALMEZA.Reusable.SceneLoader.SceneLoader.IsActive = false; // no scene load left by another test
+                EngineHost.Build(() => _ui = Jobs.BuildSettings());
+            }
+            return _ui.transform.Find(name).GetComponent<T>();
         }
 
         [Fact]
         public void SettingsAreStoredForTheNextRunAndAutoResolutionFollowsTheFrameRate()
         {
-            var ui = BuildSettings();
-            ui.transform.Find("Sound").GetComponent<Toggle>().isOn = false;
-            ui.transform.Find("Sensitivity").GetComponent<Slider>().value = 8;
-            ui.transform.Find("Play").GetComponent<Button>().Press();
-            Assert.False(ui.gameObject.activeSelf);
+            Control<Toggle>("Sound").isOn = false;
+            Control<Slider>("Sensitivity").value = 8;
+            Control<Button>("Play").Press();
+            Assert.False(_ui.gameObject.activeSelf);
             Assert.True(GameUIManager.Instance.Controllers[1].Controller.gameObject.activeSelf);
-            ui.transform.Find("Auto").GetComponent<Toggle>().isOn = true;
+            Control<Toggle>("Auto").isOn = true;
             EngineHost.Run(6.2f, 1f / 20);
             Assert.Equal((1555, 874), (Screen.width, Screen.height));
-            ui.transform.Find("Auto").GetComponent<Toggle>().isOn = false;
-            ui.transform.Find("Resolution").GetComponent<Slider>().value = 0.25f;
+            Control<Toggle>("Auto").isOn = false;
+            Control<Slider>("Resolution").value = 0.25f;
             Assert.Equal(960, Screen.width);
 
             EngineHost.UnloadScenes();
-            ui = BuildSettings();
-            Assert.False(ui.transform.Find("Sound").GetComponent<Toggle>().isOn);
-            Assert.Equal(8, ui.transform.Find("Sensitivity").GetComponent<Slider>().value);
+            Assert.False(Control<Toggle>("Sound").isOn);
+            Assert.Equal(8, Control<Slider>("Sensitivity").value);
         }
 
         [Fact]
         public void AutoResolutionHoldsStillBetween33And59Fps()
         {
-            var ui = BuildSettings();
-            ui.transform.Find("Auto").GetComponent<Toggle>().isOn = true;
+            Control<Toggle>("Auto").isOn = true;
             foreach (var fps in new[] { 34, 45, 58 })
                 EngineHost.Run(3.1f, 1f / fps);
             Assert.Equal((1920, 1080), (Screen.width, Screen.height));
