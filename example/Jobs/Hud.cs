@@ -13,7 +13,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 
-// The player's HUD: equip, weapon, use, stamina, target, settings (README).
+// The HUD jobs (README).
 public static partial class Jobs
 {
     public static void Equip(string[] args)

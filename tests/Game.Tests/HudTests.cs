@@ -177,7 +177,7 @@ namespace Game.Tests
         {
             if (!_ui)
             {
-                GALMEZA.Reusable.SceneLoader.SceneLoader.IsActive = false; // no scene load left by another test
+                GALMEZA.Reusable.SceneLoader.SceneLoader.IsActive = false; // not loading
                 EngineHost.Build(() => _ui = Jobs.BuildSettings());
             }
             return _ui.transform.Find(name).GetComponent<T>();
