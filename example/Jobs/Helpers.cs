@@ -5,7 +5,7 @@ using System.Text;
 using GALMEZA.Portable;
 using UnityEngine;
 using UnityEngine.UI;
-using Ads = CheckFile.CheckFile;
+using AdsFile = CheckFile.CheckFile;
 
 public static partial class Jobs
 {
@@ -76,7 +76,7 @@ public static partial class Jobs
         P("grid.FindIndex(Caller2)", grid.FindIndex(callers[0]));
 
         // CheckFile
-        P($"CheckFile.AdsFileExist (\"{Ads.ExtraAdsFileName}\" in {Ads.ADV_FILE_FOLDER}, {Ads.STORAGE_FOLDER}/*)", Ads.AdsFileExist);
+        P($"CheckFile.AdsFileExist (\"{AdsFile.ExtraAdsFileName}\" in {AdsFile.ADV_FILE_FOLDER}, {AdsFile.STORAGE_FOLDER}/*)", AdsFile.AdsFileExist);
 
         // OpenURLCaller: OnClick() on a button, as a screen wires it
         var opener = EngineHost.SetField(HelpersCell("Opener", Vector3.zero), "url", "https://example.org/island-game");
