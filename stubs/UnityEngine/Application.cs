@@ -14,11 +14,9 @@ namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
     public enum RuntimePlatform { Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         static void Write(LogType type, object message)
         {
             string text = message?.ToString() ?? "Null";
@@ -33,8 +31,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
         public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
@@ -69,19 +65,10 @@ namespace UnityEngine
             _persistentDataPath = path;
             PlayerPrefs.Reload();
         }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "Cache");
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string identifier { get; set; } = Environment.GetEnvironmentVariable("UNITY_APPLICATION_IDENTIFIER") ?? "com.example.islandgame";
         public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "IslandGame";
-        public static string unityVersion => "stand-in";
-        public static int targetFrameRate { get; set; } = -1;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>The stand-in has no browser: the address is printed and kept.</summary>
         public static string LastOpenedURL { get; private set; }
         public static void OpenURL(string url)
@@ -89,7 +76,6 @@ namespace UnityEngine
             LastOpenedURL = url;
             Console.WriteLine("[OpenURL] " + url);
         }
-        public static void Quit() => EngineHost.ApplicationQuit();
     }
 
     public static class PlayerPrefs
@@ -114,7 +100,6 @@ namespace UnityEngine
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
@@ -146,7 +131,6 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Pretty : Settings);
         public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonConvert.DeserializeObject<T>(json, Settings);
         public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, Settings);
-        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, Settings);
     }
 
     public static class Resources
@@ -162,7 +146,6 @@ namespace UnityEngine
         }
         public static T[] LoadAll<T>(string path) where T : Object =>
             EngineHost.ResourceObjects.Where(p => p.Key.StartsWith(path)).Select(p => p.Value).OfType<T>().ToArray();
-        public static void UnloadUnusedAssets() { }
     }
 
     public static class Screen
@@ -170,10 +153,7 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-        public static float dpi => 320;
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 }

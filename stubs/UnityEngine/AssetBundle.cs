@@ -18,9 +18,6 @@ namespace UnityEngine
         internal string[] _scenes = new string[0];
         AssetBundleManifest _manifest;
         internal static bool HasScene(string scene) => Loaded.Any(b => b && b._scenes.Contains(scene));
-        public string[] GetAllScenePaths() => _scenes.ToArray();
-        public string[] GetAllAssetNames() => _assets.ToArray();
-        public bool isStreamedSceneAssetBundle => _scenes.Length > 0;
         public void Unload(bool unloadAllLoadedObjects)
         {
             Loaded.Remove(this);

@@ -12,18 +12,12 @@ namespace UnityEngine
     {
         public static Camera main => FindObjectOfType<Camera>();
         public float fieldOfView { get; set; } = 60;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; }
         public Ray ViewportPointToRay(Vector3 p)
         {
             float h = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), w = h * Screen.width / Screen.height;
             Vector3 local = new Vector3((p.x * 2 - 1) * w, (p.y * 2 - 1) * h, 1);
             return new Ray(transform.position, transform.rotation * local);
         }
-        public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(new Vector3(p.x / Screen.width, p.y / Screen.height, 0));
         /// <summary>Stand-in for the camera's render of a frame: nothing is drawn.</summary>
         public void Render()
         {
@@ -34,16 +28,12 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public int fullPathHash, shortNameHash;
         public float normalizedTime, length;
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     public class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class RuntimeAnimatorController : Object { }
@@ -54,18 +44,11 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool fireEvents { get; set; } = true;
         public bool applyRootMotion { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public static int StringToHash(string name) => name.GetHashCode();
         public void SetFloat(string name, float value) => _parameters[name] = value;
         public void SetInteger(string name, int value) => _parameters[name] = value;
-        public void SetBool(string name, bool value) => _parameters[name] = value;
-        public void SetTrigger(string name) => _parameters[name] = true;
-        public void ResetTrigger(string name) => _parameters[name] = false;
         public float GetFloat(string name) => _parameters.TryGetValue(name, out var v) ? Convert.ToSingle(v) : 0f;
         public int GetInteger(string name) => _parameters.TryGetValue(name, out var v) ? Convert.ToInt32(v) : 0;
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void Play(string stateName) { }
-        public void CrossFade(string stateName, float duration) { }
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -81,15 +64,6 @@ namespace UnityEngine
         public byte[] Data { get; private set; } = new byte[0];
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        /// <summary>Keeps the encoded image; the stand-in does not decode pixels.</summary>
-        public bool LoadImage(byte[] data)
-        {
-            if (data == null || data.Length == 0) return false;
-            Data = data;
-            return true;
-        }
-        public byte[] EncodeToPNG() => Data.Length > 0 ? Data : ScreenCapture.BlankPng;
-        public void Apply() { }
     }
 
     public class Sprite : Object
@@ -107,18 +81,15 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
         public void Pause() => isPlaying = false;
-        public void PlayOneShot(AudioClip c) { }
     }
 
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
     }
 
@@ -126,8 +97,6 @@ namespace UnityEngine
     {
         Vector3[] _positions = new Vector3[0];
         public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, value); }
-        public bool useWorldSpace { get; set; } = true;
-        public void SetPosition(int index, Vector3 p) => _positions[index] = p;
         public Vector3 GetPosition(int index) => _positions[index];
         public void SetPositions(Vector3[] positions) => _positions = (Vector3[])positions.Clone();
     }
@@ -143,7 +112,6 @@ namespace UnityEngine
     public class LODGroup : Component
     {
         LOD[] _lods = new LOD[0];
-        public int lodCount => _lods.Length;
         public bool enabled { get; set; } = true;
         public void SetLODs(LOD[] lods) => _lods = (LOD[])lods.Clone();
         public LOD[] GetLODs() => (LOD[])_lods.Clone();
@@ -175,10 +143,6 @@ namespace UnityEngine
         public static void SetAxis(string name, float value) => _axes[name] = value;
         public static bool GetKey(string name) => _keys.Contains(name);
         public static bool GetKey(KeyCode key) => _keys.Contains(key.ToString());
-        public static bool GetKeyDown(KeyCode key) => GetKey(key);
         public static float GetAxis(string name) => _axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static int touchCount => 0;
-        public static Vector3 mousePosition { get; set; }
     }
 }

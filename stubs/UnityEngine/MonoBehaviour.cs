@@ -12,7 +12,6 @@ namespace UnityEngine
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
         internal readonly List<EngineHost.Invocation> _invokes = new List<EngineHost.Invocation>();
 
-        public bool useGUILayout { get; set; }
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new ArgumentNullException(nameof(routine));
@@ -36,14 +35,12 @@ namespace UnityEngine
         {
             foreach (var c in _coroutines.ToArray()) if (c.Root == routine) c.Stop();
         }
-        public void StopAllCoroutines() { foreach (var c in _coroutines.ToArray()) c.Stop(); }
 
         public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             _invokes.Add(new EngineHost.Invocation { Method = methodName, At = Time.time + time, Rate = repeatRate });
         public void CancelInvoke() => _invokes.Clear();
         public void CancelInvoke(string methodName) => _invokes.RemoveAll(i => i.Method == methodName);
-        public bool IsInvoking(string methodName) => _invokes.Exists(i => i.Method == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -17,7 +17,6 @@ namespace UnityEngine
         string _name;
 
         public virtual string name { get => _name ?? GetType().Name; set => _name = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
 
         static bool Alive(Object o) => !ReferenceEquals(o, null) && !o._destroyed;
@@ -165,7 +164,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
     public class ScriptableObject : Object
     {

@@ -52,7 +52,6 @@ namespace UnityEngine
         public Transform transform => collider?.transform;
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 normal { get; internal set; }
     }
 
     public struct LayerMask
@@ -60,13 +59,11 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        public static int GetMask(params string[] names) => 0;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers { get; set; } = true;
 

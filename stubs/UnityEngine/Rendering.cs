@@ -32,15 +32,11 @@ namespace UnityEngine
         public static Vector4 GetGlobalVector(string name) => GetGlobalVector(PropertyToID(name));
         public static void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public static void DisableKeyword(string keyword) => _keywords.Remove(keyword);
-        public static bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
     }
 
     public static class RenderSettings
     {
         public static bool fog { get; set; }
-        public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
-        public static Color ambientLight { get; set; }
     }
 
     public enum GradientMode { Blend, Fixed }
@@ -104,11 +100,6 @@ namespace UnityEngine
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
             new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
-        public int AddKey(float time, float value)
-        {
-            keys = keys.Append(new Keyframe(time, value)).OrderBy(k => k.time).ToArray();
-            return Array.FindIndex(keys, k => k.time == time);
-        }
         public float Evaluate(float time)
         {
             if (keys == null || keys.Length == 0) return 0;
@@ -122,15 +113,11 @@ namespace UnityEngine
     }
 
     public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
 
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1;
         public LightType type { get; set; } = LightType.Directional;
-        public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1;
         public float range { get; set; } = 10;
     }
 
@@ -138,9 +125,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public Material sharedMaterial { get; set; }
-        public Material[] sharedMaterials { get; set; } = new Material[0];
-        public bool isVisible => enabled;
         public Bounds bounds { get; set; }
     }
     public class MeshRenderer : Renderer { }
@@ -168,7 +152,6 @@ namespace UnityEngine
         public Vector4[] tangents { get; set; } = new Vector4[0];
         public Bounds bounds { get; set; }
         public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 
     [Serializable]
@@ -199,7 +182,6 @@ namespace UnityEngine
     {
         internal float _rateOverTime = 10f;
         internal ParticleSystemMinMaxGradient _startColor = new ParticleSystemMinMaxGradient(Color.white);
-        internal float _startSize = 1f, _startSpeed = 5f;
         internal bool _playing = true;
         public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);
@@ -214,15 +196,12 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem system) { _system = system; }
             public bool enabled { get; set; }
             public float rateOverTimeMultiplier { get => _system._rateOverTime; set => _system._rateOverTime = value; }
-            public ParticleSystemMinMaxCurve rateOverTime { get => _system._rateOverTime; set => _system._rateOverTime = value.constant; }
         }
         public struct MainModule
         {
             readonly ParticleSystem _system;
             internal MainModule(ParticleSystem system) { _system = system; }
             public ParticleSystemMinMaxGradient startColor { get => _system._startColor; set => _system._startColor = value; }
-            public float startSizeMultiplier { get => _system._startSize; set => _system._startSize = value; }
-            public float startSpeedMultiplier { get => _system._startSpeed; set => _system._startSpeed = value; }
         }
     }
 }

@@ -16,14 +16,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         internal Scene(string name) { this.name = name; }
         public bool isLoaded => name != null && SceneManager.Loaded.Contains(name);
-        public bool IsValid() => !string.IsNullOrEmpty(name) && (isLoaded || EngineHost.Scenes.ContainsKey(name));
-        public int buildIndex => EngineHost.Scenes.Keys.ToList().IndexOf(name);
         public string path => name;
-        public GameObject[] GetRootGameObjects()
-        {
-            string n = name;
-            return EngineHost.LiveObjects().Where(g => g.transform.parent == null && g._scene == n).ToArray();
-        }
         public static bool operator ==(Scene a, Scene b) => a.name == b.name;
         public static bool operator !=(Scene a, Scene b) => a.name != b.name;
         public override bool Equals(object o) => o is Scene s && s.name == name;
@@ -36,10 +29,7 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount => Loaded.Count;
         public static Scene GetSceneByName(string name) => new Scene(name);
-        public static Scene GetActiveScene() => new Scene(Loaded.FirstOrDefault() ?? "");
-        public static Scene GetSceneAt(int index) => new Scene(Loaded[index]);
 
         class LoadOperation : AsyncOperation
         {

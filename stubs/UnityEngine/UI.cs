@@ -20,30 +20,22 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => color = new Color(color.r, color.g, color.b, alpha);
     }
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
         float _fill = 1;
         public float fillAmount { get => _fill; set => _fill = Mathf.Clamp01(value); }
-        public bool preserveAspect { get; set; }
     }
     public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
 
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
@@ -77,7 +69,6 @@ namespace UnityEngine.UI
             get => _isOn;
             set { if (_isOn == value) return; _isOn = value; onValueChanged.Invoke(value); }
         }
-        public Graphic graphic { get; set; }
     }
 
     public class Slider : Selectable
@@ -100,7 +91,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
     }
 
     public class Canvas : Behaviour { public int sortingOrder { get; set; } }
