@@ -3,7 +3,7 @@ using GALMEZA.Portable.Singletons;
 using UnityEngine;
 
 /// <summary>
-/// The player's settings, kept in PlayerPrefs for the next run.
+/// The player's settings, kept in PlayerPrefs for the next run and applied at start and on each change.
 /// </summary>
 public class SettingsController : AutoSingletonMonoBehaviour<SettingsController>
 {
@@ -22,6 +22,8 @@ public class SettingsController : AutoSingletonMonoBehaviour<SettingsController>
     /// </summary>
     public Settings SettingsDefault => JsonUtility.FromJson<Settings>(PlayerPrefs.GetString("Settings")) ?? new Settings();
 
+    protected override void OnAwake() => Apply(SettingsDefault);
+
     public void SetSound(bool isOn) => Save(SettingsDefault, s => s.Sound = isOn);
     public void SetSensitivity(int value) => Save(SettingsDefault, s => s.Sensitivity = value);
     public void SetSettings(int quality) => Save(SettingsDefault, s => s.GraphicsQuality = quality);
@@ -32,5 +34,15 @@ public class SettingsController : AutoSingletonMonoBehaviour<SettingsController>
         change(settings);
         PlayerPrefs.SetString("Settings", JsonUtility.ToJson(settings));
         PlayerPrefs.Save();
+        Apply(settings);
+    }
+
+    /// <summary>
+    /// The sound to the listener's volume, the graphics level to the quality level.
+    /// </summary>
+    static void Apply(Settings settings)
+    {
+        AudioListener.volume = settings.Sound ? 1 : 0;
+        QualitySettings.SetQualityLevel(settings.GraphicsQuality);
     }
 }

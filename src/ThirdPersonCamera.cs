@@ -35,7 +35,7 @@ public class ThirdPersonCamera
         _newRotation.y = _camTrans.eulerAngles.y + mouseXInput * _camSens * deltaTime;
 
         // The offset is rotated by the current camera rotation, so the camera orbits the target.
-        // _newRotation is never applied to the transform in this method.
+        _camTrans.eulerAngles = _newRotation;
         _camTrans.position = _camTrans.rotation * _camOffset + _targetTrans.position;
     }
 }

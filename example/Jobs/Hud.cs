@@ -225,11 +225,14 @@ public static partial class Jobs
         EngineHost.Build(() => ui = BuildSettings());
         Func<string, Selectable> control = name => ui.transform.Find(name).GetComponent<Selectable>();
         Func<string> show = () => $"sound={((Toggle)control("Sound")).isOn} sensitivity={((Slider)control("Sensitivity")).value} quality={((Slider)control("Quality")).value}";
-        Console.WriteLine("opened: " + show());
+        Func<string> applied = () => $"applied volume={AudioListener.volume} quality level={QualitySettings.GetQualityLevel()}";
+        Console.WriteLine($"opened: {show()}; {applied()}");
         ((Toggle)control("Sound")).isOn = (args.Length > 0 ? args[0] : "off") == "on";
+        Console.WriteLine($"sound set: {applied()}");
         ((Slider)control("Sensitivity")).value = args.Length > 1 ? int.Parse(args[1]) : 8;
+        Console.WriteLine($"sensitivity set: {applied()}");
         ((Slider)control("Quality")).value = args.Length > 2 ? int.Parse(args[2]) : 4;
-        Console.WriteLine($"set: {show()}; stored {PlayerPrefs.GetString("Settings")}");
+        Console.WriteLine($"set: {show()}; stored {PlayerPrefs.GetString("Settings")}; {applied()}");
         ((Toggle)control("Auto")).isOn = true;
         foreach (var fps in new[] { 20, 20, 45, 90 })
         {

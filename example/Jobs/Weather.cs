@@ -15,20 +15,22 @@ public static partial class Jobs
         UnityEngine.SceneManagement.SceneManager.LoadScene("Weather");
         EngineHost.Step();
         var effects = weather.WeaterEffects;
+        var rain = effects[1].GetComponent<ParticleSystem>().emission;
         var last = (SimpleWeather.WeatherType)(-1);
         for (float t = 0, next = 0; t < seconds; t += 0.1f)
         {
+            var applied = effects[0].WeatherType; // the weather that this frame's effects apply
             EngineHost.Step(0.1f);
-            if (effects[0].WeatherType != last)
+            if (applied != last)
             {
-                last = effects[0].WeatherType;
-                Console.WriteLine($"t={t:F1}s weather -> {last}");
+                last = applied;
+                Console.WriteLine($"t={t:F1}s weather -> {last}, rain {rain.rateOverTimeMultiplier:F1}/s");
             }
             if (t >= next)
             {
                 next += 2;
                 Console.WriteLine(
-                    $"t={t:F1}s density={Shader.GetGlobalFloat("TOD_CloudDensity"):F3} sharpness={Shader.GetGlobalFloat("TOD_CloudSharpness"):F3} " +
+                    $"t={t:F1}s rain={rain.rateOverTimeMultiplier:F1}/s density={Shader.GetGlobalFloat("TOD_CloudDensity"):F3} sharpness={Shader.GetGlobalFloat("TOD_CloudSharpness"):F3} " +
                     $"cloud={Shader.GetGlobalColor("TOD_CloudColor")} light={Shader.GetGlobalVector("_LightVector")} sun={Shader.GetGlobalColor("_LightColor")}");
             }
         }

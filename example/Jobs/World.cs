@@ -46,7 +46,7 @@ public static partial class Jobs
             StepCameras(rig, 0.1f);
             Console.WriteLine($"frame {f}: look {V(rig.Look.transform.eulerAngles)} | target cam {V(rig.TargetCamera.transform.position)} (target {V(rig.Target.position)})");
             Console.WriteLine($"  first person {V(rig.FirstPerson.Camera.transform.position)} {V(rig.FirstPerson.Camera.transform.eulerAngles)} ray {V(rig.FirstPerson.GetRay().direction)}");
-            Console.WriteLine($"  third person {V(rig.ThirdCam.position)} pitch {((Vector3)EngineHost.GetField(rig.ThirdPerson, "_newRotation")).x:F2}");
+            Console.WriteLine($"  third person {V(rig.ThirdCam.position)} {V(rig.ThirdCam.eulerAngles)}");
             Console.WriteLine($"  fog during render {rig.Fog.FogDuringRender}, after {RenderSettings.fog}");
         }
     }

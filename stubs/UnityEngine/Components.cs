@@ -1,7 +1,7 @@
 // Stand-ins for Unity's device and subsystem components: Camera (Render() sends OnPreRender and
 // OnPostRender to its object's scripts, as a frame's render would), Animator (keeps its parameters),
-// textures and sprites, audio, trails and lines, LOD groups, animator state behaviours, screen capture
-// (a blank PNG placeholder) and Input (values the host sets for the device).
+// textures and sprites, audio, quality settings (the level kept), trails and lines, LOD groups, animator
+// state behaviours, screen capture (a blank PNG placeholder) and Input (values the host sets for the device).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -74,7 +74,14 @@ namespace UnityEngine
     }
 
     public class AudioClip : Object { public float length { get; set; } }
-    public class AudioListener : Behaviour { public static float volume { get; set; } = 1; public static bool pause { get; set; } }
+    public class AudioListener : Behaviour { public static float volume { get; set; } = 1; }
+
+    public static class QualitySettings
+    {
+        static int _level;
+        public static int GetQualityLevel() => _level;
+        public static void SetQualityLevel(int index) => _level = index;
+    }
 
     public class AudioSource : Behaviour
     {

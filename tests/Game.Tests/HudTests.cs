@@ -188,6 +188,8 @@ namespace Game.Tests
         {
             Control<Toggle>("Sound").isOn = false;
             Control<Slider>("Sensitivity").value = 8;
+            Control<Slider>("Quality").value = 4;
+            Assert.Equal((0f, 4), (AudioListener.volume, QualitySettings.GetQualityLevel()));
             Control<Button>("Play").Press();
             Assert.False(_ui.gameObject.activeSelf);
             Assert.True(GameUIManager.Instance.Controllers[1].Controller.gameObject.activeSelf);

@@ -10,8 +10,6 @@ namespace Game.Tests
 {
     public class WorldTests : GameTest
     {
-        static float Pitch(Jobs.CameraRig rig) => ((Vector3)EngineHost.GetField(rig.ThirdPerson, "_newRotation")).x;
-
         [Fact]
         public void CamerasTurnFollowClampAndFogOnlyTheirRender()
         {
@@ -29,19 +27,23 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(expected, rig.TargetCamera.transform.position) < 1e-3f);
             Assert.True(Vector3.Distance(new Vector3(0, 1.8f, 0.2f), rig.FirstPerson.Camera.transform.position) < 1e-3f);
             Assert.True(Vector3.Angle(new Vector3(0, -0.6f, 9.8f), rig.FirstPerson.GetRay().direction) < 0.1f);
-            Assert.Equal(-1.5f, Pitch(rig), 3);
+            Assert.Equal(358.5f, rig.ThirdCam.eulerAngles.x, 2);
             Assert.True(rig.Fog.FogDuringRender);
             Assert.False(RenderSettings.fog);
         }
 
         [Fact]
-        public void ThirdPersonPitchStaysInsideItsLimits()
+        public void ThirdPersonOrbitsItsTargetWithThePitchStoppedAtItsLimits()
         {
             var rig = Jobs.BuildCameras();
-            rig.ThirdPerson.RotateCamera(100, 0, 1);
-            Assert.Equal(-10, Pitch(rig));
+            for (int f = 0; f < 8; f++)
+                rig.ThirdPerson.RotateCamera(0.5f, 1, 0.1f);
+            Assert.Equal(350, rig.ThirdCam.eulerAngles.x, 2);
+            Assert.Equal(24, rig.ThirdCam.eulerAngles.y, 2);
+            var orbit = rig.Target.position + Quaternion.Euler(-10, 24, 0) * new Vector3(0, 1, -4);
+            Assert.True(Vector3.Distance(orbit, rig.ThirdCam.position) < 1e-3f);
             rig.ThirdPerson.RotateCamera(-100, 0, 1);
-            Assert.Equal(80, Pitch(rig));
+            Assert.Equal(80, rig.ThirdCam.eulerAngles.x, 2);
         }
 
         [Fact]
