@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using GALMEZA.Game.DataBase;
 using GALMEZA.Game.Shop;
@@ -13,6 +14,7 @@ public static partial class Jobs
     /// the day's reward.</summary>
     public static void DailyBonus(string[] args)
     {
+        PrintPendingNotifications("pending at start");
         var controller = BuildDailyBonus();
         EngineHost.Run(0.1f);
         PrintDailyBonus("start");
@@ -25,6 +27,29 @@ public static partial class Jobs
             DailyBonusData.NextDay();
             PrintDailyBonus("next day");
         }
+        PrintPendingNotifications("pending at the end");
+    }
+
+    /// <summary>reminder key title message seconds: a SavedNotification created as the game creates one (scheduled
+    /// once per key); prints the id stored under the key and the notifications pending on the device.</summary>
+    public static void Reminder(string[] args)
+    {
+        if (args.Length < 4)
+        {
+            Console.WriteLine("usage: reminder <key> <title> <message> <seconds>");
+            return;
+        }
+        new SavedNotification(args[0], args[1], args[2], int.Parse(args[3], CultureInfo.InvariantCulture));
+        Console.WriteLine($"stored notification id under {args[0]}: {PlayerPrefs.GetInt(args[0], -1)}");
+        PrintPendingNotifications("pending");
+    }
+
+    static void PrintPendingNotifications(string when)
+    {
+        var pending = SA.Common.Pattern.Singleton<AndroidNotificationManager>.Instance.Scheduled;
+        Console.WriteLine($"{when}: {pending.Count} notification(s)");
+        foreach (var n in pending)
+            Console.WriteLine($"  #{n.Id} \"{n.Title}\" fires {n.FireDate:yyyy-MM-dd HH:mm:ss}");
     }
 
     public static int DailyBonusSceneLoads;

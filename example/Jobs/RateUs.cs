@@ -13,6 +13,11 @@ public static partial class Jobs
     public static void RateUs(string[] args)
     {
         string answer = args.Length > 0 ? args[0] : "later";
+        if (!new[] { "yes", "no", "later" }.Contains(answer, StringComparer.OrdinalIgnoreCase))
+        {
+            Console.WriteLine("usage: rateus [yes|no|later]");
+            return;
+        }
         var manager = BuildRateUs(TimeManager.CurrentDateTime.AddMinutes(-1));
         for (int i = 1; i <= 3; i++)
         {

@@ -31,8 +31,14 @@ public static partial class Jobs
             loader.StartCoroutine(SceneLoader.Loading(scene, () => done = true));
             if (!Pump(() => done && !SceneLoader.IsActive, DescribeSceneLoader)) Console.WriteLine(scene + " did not load");
         }
+        Console.WriteLine($"PortableWindow.Instance before its scene: {(PortableWindow.Instance == null ? "null" : "found")}");
+        Pump(() => PortableWindow.HasInstance);
+        Console.WriteLine($"PortableWindow.Instance after: {PortableWindow.Instance.name} from scene {PortableWindow.Instance.gameObject.scene.name}");
         SceneManager.sceneLoaded -= onLoaded;
     }
+
+    /// <summary>Stands for a game class that lives in a scene of its own (named like it), reached through Portable.</summary>
+    public class PortableWindow : GALMEZA.Patterns.Portable<PortableWindow> { }
 
     static string DescribeSceneLoader()
     {
@@ -43,10 +49,12 @@ public static partial class Jobs
                $"queue [{string.Join(", ", loader._scenesToLoad.Select(e => e.sceneName))}]";
     }
 
-    /// <summary>The game's scenes as the build holds them: MenuScene, Weather, GlobalMap, UseManager and loadingScene
-    /// (SceneLoader with its panel and progress slider, SceneLoaderReferencies); GameScene only in a bundle.</summary>
+    /// <summary>The game's scenes as the build holds them: MenuScene, Weather, GlobalMap, UseManager, PortableWindow and
+    /// loadingScene (SceneLoader with its panel and progress slider, SceneLoaderReferencies); GameScene only in a bundle.</summary>
     public static void RegisterGameScenes()
     {
+        PortableWindow.Name = nameof(PortableWindow);
+        EngineHost.RegisterScene(PortableWindow.Name, () => new GameObject(PortableWindow.Name).AddComponent<PortableWindow>());
         foreach (var name in new[] { "MenuScene", "Weather", "GlobalMap", "UseManager" })
             EngineHost.RegisterScene(name, () => new GameObject(name));
         EngineHost.RegisterScene("GameScene", () => new GameObject("GameScene"), inBuild: false);

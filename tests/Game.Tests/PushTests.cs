@@ -117,7 +117,7 @@ namespace Game.Tests
             AssertFires(DateTime.Today.AddDays(1).AddHours(10), scheduled[1]);
 
             _push.CancelLocalPushes();
-            Assert.Empty(scheduled);
+            Assert.Empty(AndroidNotificationManager.Instance.Scheduled);
         }
 
         [Fact]

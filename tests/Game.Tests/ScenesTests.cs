@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using AssetBundles;
-using GALMEZA.Patterns;
 using GALMEZA.Reusable.SceneLoader;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,7 +8,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class PortableProbe : Portable<PortableProbe> { }
     public class Runner : MonoBehaviour { }
 
     public class ScenesTests : GameTest
@@ -83,11 +81,9 @@ namespace Game.Tests
         [Fact]
         public void PortableLoadsItsSceneAndAnswersWithItsObject()
         {
-            PortableProbe.Name = "ProbeScene";
-            EngineHost.RegisterScene("ProbeScene", () => new GameObject("Probe").AddComponent<PortableProbe>());
-            Assert.Null(PortableProbe.Instance);
-            Assert.True(EngineHost.RunUntil(() => PortableProbe.HasInstance, 10));
-            Assert.Equal("ProbeScene", PortableProbe.Instance.gameObject.scene.name);
+            Assert.Null(Jobs.PortableWindow.Instance);
+            Assert.True(EngineHost.RunUntil(() => Jobs.PortableWindow.HasInstance, 10));
+            Assert.Equal("PortableWindow", Jobs.PortableWindow.Instance.gameObject.scene.name);
         }
 
         [Fact]
