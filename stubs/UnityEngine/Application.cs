@@ -13,7 +13,6 @@ using Newtonsoft.Json.Serialization;
 namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-    public enum RuntimePlatform { Android = 11, IPhonePlayer = 8, LinuxPlayer = 13 }
 
     public static class Debug
     {
@@ -33,7 +32,6 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
-        public static void Assert(bool condition, object message = null) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }
     }
 
     public static class Application
@@ -66,9 +64,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
         public static bool isPlaying => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string identifier { get; set; } = Environment.GetEnvironmentVariable("UNITY_APPLICATION_IDENTIFIER") ?? "com.example.islandgame";
-        public static string version { get; set; } = "1.0";
         /// <summary>The stand-in has no browser: the address is printed and kept.</summary>
         public static string LastOpenedURL { get; private set; }
         public static void OpenURL(string url)
@@ -101,12 +97,9 @@ namespace UnityEngine
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Values.TryGetValue(key, out var v) && (v is double || v is float || v is long) ? Convert.ToSingle(v) : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     }
@@ -144,8 +137,6 @@ namespace UnityEngine
             if (obj is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object =>
-            EngineHost.ResourceObjects.Where(p => p.Key.StartsWith(path)).Select(p => p.Value).OfType<T>().ToArray();
     }
 
     public static class Screen

@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public static Camera main => FindObjectOfType<Camera>();
         public float fieldOfView { get; set; } = 60;
         public Ray ViewportPointToRay(Vector3 p)
         {
@@ -36,8 +35,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public class RuntimeAnimatorController : Object { }
-
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
@@ -48,10 +45,7 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => _parameters[name] = value;
         public float GetFloat(string name) => _parameters.TryGetValue(name, out var v) ? Convert.ToSingle(v) : 0f;
         public int GetInteger(string name) => _parameters.TryGetValue(name, out var v) ? Convert.ToInt32(v) : 0;
-        public void Play(string stateName) { }
     }
-
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
     {
@@ -61,9 +55,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public byte[] Data { get; private set; } = new byte[0];
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
     }
 
     public class Sprite : Object
@@ -90,14 +82,12 @@ namespace UnityEngine
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5;
-        public void Clear() { }
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] _positions = new Vector3[0];
         public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, value); }
-        public Vector3 GetPosition(int index) => _positions[index];
         public void SetPositions(Vector3[] positions) => _positions = (Vector3[])positions.Clone();
     }
 
@@ -132,17 +122,13 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13, Minus = 45, Equals = 61 }
-
-    /// <summary>The device's input: the host sets keys and axes (SetKey, SetAxis).</summary>
+    /// <summary>The device's input: the host sets axes (SetAxis).</summary>
     public static class Input
     {
         static readonly HashSet<string> _keys = new HashSet<string>();
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-        public static void SetKey(string name, bool down) { if (down) _keys.Add(name); else _keys.Remove(name); }
         public static void SetAxis(string name, float value) => _axes[name] = value;
         public static bool GetKey(string name) => _keys.Contains(name);
-        public static bool GetKey(KeyCode key) => _keys.Contains(key.ToString());
         public static float GetAxis(string name) => _axes.TryGetValue(name, out var v) ? v : 0f;
     }
 }

@@ -25,24 +25,14 @@ namespace UnityEngine
             co.MoveNext();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = EngineHost.FindMethod(GetType(), methodName);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var c in _coroutines.ToArray()) if (c.Root == routine) c.Stop();
         }
 
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             _invokes.Add(new EngineHost.Invocation { Method = methodName, At = Time.time + time, Rate = repeatRate });
-        public void CancelInvoke() => _invokes.Clear();
-        public void CancelInvoke(string methodName) => _invokes.RemoveAll(i => i.Method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -109,8 +99,6 @@ namespace UnityEngine
         internal readonly float Seconds;
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -132,12 +120,6 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting => !_predicate();
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
-    }
 
     /// <summary>Unity's asynchronous operation; the stand-in completes it over frames (see EngineHost).</summary>
     public class AsyncOperation : YieldInstruction
@@ -145,7 +127,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public virtual float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal virtual bool Tick() => true;
         internal void Complete()

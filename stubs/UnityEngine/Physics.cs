@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual bool Intersect(Ray ray, out float distance) { distance = 0; return false; }
     }
 
@@ -19,7 +18,6 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
 
         /// <summary>Slab test in the box's own space.</summary>
         internal override bool Intersect(Ray ray, out float distance)
@@ -52,13 +50,6 @@ namespace UnityEngine
         public Transform transform => collider?.transform;
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-    }
-
-    public struct LayerMask
-    {
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
     public static class Physics

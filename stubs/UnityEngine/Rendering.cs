@@ -112,13 +112,8 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
-        public LightType type { get; set; } = LightType.Directional;
-        public float range { get; set; } = 10;
     }
 
     public class Renderer : Component
@@ -128,19 +123,9 @@ namespace UnityEngine
         public Bounds bounds { get; set; }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
-    public class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get; set; } }
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-        public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Material(Material source) { }
-        public void SetColor(string name, Color c) => _props[name] = c;
-        public Color GetColor(string name) => _props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
-        public void SetFloat(string name, float f) => _props[name] = f;
-        public float GetFloat(string name) => _props.TryGetValue(name, out var v) && v is float f ? f : 0;
     }
 
     public class Mesh : Object
@@ -150,19 +135,12 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector4[] tangents { get; set; } = new Vector4[0];
-        public Bounds bounds { get; set; }
         public void RecalculateBounds() { }
     }
 
     [Serializable]
     public struct Bounds
     {
-        public Vector3 center, extents;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
     }
 
     public struct ParticleSystemMinMaxGradient
@@ -171,24 +149,13 @@ namespace UnityEngine
         public ParticleSystemMinMaxGradient(Color color) { this.color = color; }
         public static implicit operator ParticleSystemMinMaxGradient(Color color) => new ParticleSystemMinMaxGradient(color);
     }
-    public struct ParticleSystemMinMaxCurve
-    {
-        public float constant;
-        public ParticleSystemMinMaxCurve(float constant) { this.constant = constant; }
-        public static implicit operator ParticleSystemMinMaxCurve(float constant) => new ParticleSystemMinMaxCurve(constant);
-    }
 
     public class ParticleSystem : Component
     {
         internal float _rateOverTime = 10f;
         internal ParticleSystemMinMaxGradient _startColor = new ParticleSystemMinMaxGradient(Color.white);
-        internal bool _playing = true;
         public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);
-        public bool isPlaying => _playing;
-        public void Play() => _playing = true;
-        public void Stop() => _playing = false;
-        public void Clear() { }
 
         public struct EmissionModule
         {

@@ -16,11 +16,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         internal Scene(string name) { this.name = name; }
         public bool isLoaded => name != null && SceneManager.Loaded.Contains(name);
-        public string path => name;
-        public static bool operator ==(Scene a, Scene b) => a.name == b.name;
-        public static bool operator !=(Scene a, Scene b) => a.name != b.name;
-        public override bool Equals(object o) => o is Scene s && s.name == name;
-        public override int GetHashCode() => name?.GetHashCode() ?? 0;
     }
 
     public static class SceneManager
@@ -58,7 +53,6 @@ namespace UnityEngine.SceneManagement
             EngineHost.Operations.Add(new LoadOperation { Scene = sceneName, Mode = mode, Frames = 2 });
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!CanLoad(sceneName))
@@ -98,7 +92,5 @@ namespace UnityEngine.SceneManagement
             op.Complete();
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
-        public static AsyncOperation UnloadSceneAsync(int index) => UnloadSceneAsync(Loaded[index]);
     }
 }

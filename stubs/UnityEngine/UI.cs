@@ -7,7 +7,6 @@ using UnityEngine.Events;
 namespace UnityEngine.EventSystems
 {
     public class BaseEventData { }
-    public class PointerEventData : BaseEventData { public Vector2 position { get; set; } }
     public class UIBehaviour : MonoBehaviour { }
     public interface ISelectHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler { void OnDeselect(BaseEventData eventData); }
@@ -25,13 +24,10 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
         float _fill = 1;
         public float fillAmount { get => _fill; set => _fill = Mathf.Clamp01(value); }
     }
-    public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
 
     public class Text : MaskableGraphic
     {
@@ -41,14 +37,11 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public bool IsInteractable() => interactable && isActiveAndEnabled;
         /// <summary>Stand-in only: shown as selected (from OnSelect until OnDeselect).</summary>
         public bool IsSelected { get; private set; }
         public virtual void OnSelect(BaseEventData eventData) => IsSelected = true;
         public virtual void OnDeselect(BaseEventData eventData) => IsSelected = false;
-        public virtual void Select() => OnSelect(new BaseEventData());
     }
 
     public class Button : Selectable
@@ -92,7 +85,4 @@ namespace UnityEngine.UI
             }
         }
     }
-
-    public class Canvas : Behaviour { public int sortingOrder { get; set; } }
-    public class CanvasGroup : Behaviour { public float alpha { get; set; } = 1; public bool interactable { get; set; } = true; public bool blocksRaycasts { get; set; } = true; }
 }
