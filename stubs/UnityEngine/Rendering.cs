@@ -119,14 +119,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
-        public Bounds bounds { get; set; }
     }
     public class MeshRenderer : Renderer { }
-
-    public class Material : Object
-    {
-    }
 
     public class Mesh : Object
     {
@@ -136,11 +130,6 @@ namespace UnityEngine
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector4[] tangents { get; set; } = new Vector4[0];
         public void RecalculateBounds() { }
-    }
-
-    [Serializable]
-    public struct Bounds
-    {
     }
 
     public struct ParticleSystemMinMaxGradient
