@@ -12,11 +12,6 @@ namespace Game.Tests
     {
         static AndroidNotificationManager Notifications => Singleton<AndroidNotificationManager>.Instance;
 
-        public DailyBonusTests()
-        {
-            Notifications.CancelAllLocalNotifications();
-        }
-
         [Fact]
         public void FirstStartShowsOnceNextDayMovesOnCollapseRestarts()
         {

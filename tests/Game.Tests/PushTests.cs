@@ -20,7 +20,6 @@ namespace Game.Tests
         public PushTests()
         {
             FirebaseRemoteConfig.ResetForNewRun();
-            AndroidNotificationManager.Instance.CancelAllLocalNotifications();
             _onMessage = _received.AddRange;
             PushController.OnRemoteMessageRecievedEvent += _onMessage;
         }
