@@ -18,6 +18,14 @@ public class AnimatorSpeed : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Applies the speed at run time, where OnValidate is not called.
+	/// </summary>
+	private void Start()
+	{
+		this.OnValidate();
+	}
+
+	/// <summary>
 	/// Unity calls this in the editor whenever an inspector value changes.
 	/// </summary>
 	public void OnValidate()

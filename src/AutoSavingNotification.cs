@@ -68,5 +68,6 @@ public class AutoSavingNotification
         }
 
         PlayerPrefs.DeleteKey(SaveKey);
+        _notificationId = 0;
     }
 }

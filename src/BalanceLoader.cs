@@ -122,7 +122,9 @@ public class BalanceLoader : MonoBehaviour
         if (Connected && _balanceConfig.version != PlayerPrefs.GetInt(DOWNLOADED_CONFIG_VERSION_KEY))
         {
             // Null names and names that resolve outside the data folder are skipped, and the loop
-            // moves on to the next file.
+            // moves on to the next file. A failed download keeps the old version, so the next start
+            // downloads again.
+            var failed = false;
             for (var index = 0; index < _balanceConfig.BalanceFiles.Length; index++)
             {
                 var key = _balanceConfig.BalanceFiles[index];
@@ -141,10 +143,11 @@ public class BalanceLoader : MonoBehaviour
 
                 yield return Base.WWWLoad(FINAL_BALANCE_PATH + key, (float progress) =>
                 {
-                    _uiController.UpdateProgress(index / _balanceConfig.BalanceFiles.Length + progress);
+                    _uiController.UpdateProgress((index + progress) / _balanceConfig.BalanceFiles.Length);
                 },
                 (error) =>
                 {
+                    failed = true;
                     _uiController.SetError(error);
                     Debug.LogError("[BalanceLoader] -> LoadingBundleError: " + key + " Error: " + error);
                 },
@@ -154,7 +157,7 @@ public class BalanceLoader : MonoBehaviour
                     Base.SaveFile(data, savePath, Base.SaveMode.Rewrite);
                 });
             };
-            PlayerPrefs.SetInt(DOWNLOADED_CONFIG_VERSION_KEY, _balanceConfig.version);
+            if (!failed) PlayerPrefs.SetInt(DOWNLOADED_CONFIG_VERSION_KEY, _balanceConfig.version);
         }
 
         _uiController.SetTitle(Connected ? "Download Complete" : "Unable to connect to the internet");

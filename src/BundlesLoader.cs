@@ -308,6 +308,7 @@ public class BundlesLoader : SingletonMonoBehaviour<BundlesLoader>
         if (assetBundle == null)
         {
             Debug.LogError("[BundlesLoader] -> AssetBundle Not Found!" + fullURL);
+            readCache.Dispose();
             _initManifest = null;
             yield break;
         }

@@ -16,8 +16,8 @@ public class CloudServicesManager  : AutoSingletonMonoBehaviour<CloudServicesMan
     }
 
     /// <summary>
-    /// One pending callback per snapshot title; a second LoadData with the same key keeps the first
-    /// callback.
+    /// One pending callback per snapshot title; a second LoadData with the same key replaces the
+    /// first callback, which a failed load leaves pending.
     /// </summary>
     public Dictionary<string, Action<GP_SpanshotLoadResult>> waitForLoad = new Dictionary<string, Action<GP_SpanshotLoadResult>>();
 
@@ -88,9 +88,7 @@ public class CloudServicesManager  : AutoSingletonMonoBehaviour<CloudServicesMan
     public void LoadData(string key, Action<GP_SpanshotLoadResult> callback) {
         Debug.Log("[CloudServicesManager] -> Loading Saved Games... " + key);
 
-        if (!waitForLoad.ContainsKey(key)) {
-            waitForLoad.Add(key, callback);
-        }
+        waitForLoad[key] = callback;
 
         GooglePlaySavedGamesManager.Instance.LoadSpanshotByName(key);
     }
@@ -137,9 +135,14 @@ public class CloudServicesManager  : AutoSingletonMonoBehaviour<CloudServicesMan
 
         Debug.Log("LoadAvailableSavedGames... ");
 
-        // The caller's callback is never removed, so it runs on every later list load.
+        // The caller's callback runs once, on this list load.
         if( callback != null ) {
-            GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded += callback;
+            Action<GooglePlayResult> once = null;
+            once = res => {
+                GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded -= once;
+                callback(res);
+            };
+            GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded += once;
         }
 
         GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded += AvailableKeysLoaded;

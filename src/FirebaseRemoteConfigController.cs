@@ -47,7 +47,7 @@ public class FirebaseRemoteConfigController : GALMEZA.Patterns.Singleton<Firebas
             return;
         }
         _fetch = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-        _fetch.ContinueWith(OnFetchComplete);
+        _fetch.ContinueWith(OnFetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     /// <summary>
@@ -76,7 +76,7 @@ public class FirebaseRemoteConfigController : GALMEZA.Patterns.Singleton<Firebas
     }
 
     /// <summary>
-    /// Runs as a task continuation, which may be off the main thread.
+    /// Runs as a task continuation on the main thread, which Save and SetDefaults need.
     /// </summary>
     private void OnFetchComplete(Task fetchTask)
     {

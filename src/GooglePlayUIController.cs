@@ -18,6 +18,9 @@ public class GooglePlayUIController : MonoBehaviour
 
 	private void OnDisable() {
 		GooglePlayManager.OnPlayerDataRecived -= ListenPlayer;
+		if (GooglePlayManager.Instance.player != null) {
+			GooglePlayManager.Instance.player.SmallPhotoLoaded -= SetIcon;
+		}
 	}
 
 	/// <summary>

@@ -42,7 +42,7 @@ public class GoogleServicesManager : SingletonMonoBehaviour<GoogleServicesManage
 	}
 
 	/// <summary>
-	/// Replaces any earlier callback; it stays set and runs again on every later connection result.
+	/// Replaces any earlier callback; it runs once, on the next connection result.
 	/// </summary>
 	public void Connect(Action callback) {
 		OnConnectCallback = callback;
@@ -60,16 +60,18 @@ public class GoogleServicesManager : SingletonMonoBehaviour<GoogleServicesManage
     }
 
 	/// <summary>
-	/// Any result, success or failure, hides the panel and runs the stored callback before success
-	/// is checked.
+	/// A success hides the panel, and a failure leaves it up for a retry; any result runs the
+	/// stored callback before success is checked.
 	/// </summary>
 	private void ConnectionResultListener(GooglePlayConnectionResult result) {
-		if (_UiController){
+		if (_UiController && result.IsSuccess){
 			_UiController.SetActive(false);
 		}
 
 		if(OnConnectCallback!=null){
-			OnConnectCallback();
+			Action callback = OnConnectCallback;
+			OnConnectCallback = null;
+			callback();
 		}
 
 		if(result.IsSuccess) {
@@ -98,10 +100,10 @@ public class GoogleServicesManager : SingletonMonoBehaviour<GoogleServicesManage
 	}
 
 	/// <summary>
-	/// Signs in with the last account in the list; an empty list would throw on the index.
+	/// Signs in with the last account in the list; with no accounts it does nothing.
 	/// </summary>
 	private void SighDialogComplete(AndroidDialogResult res) {
-		if(res == AndroidDialogResult.YES) {
+		if(res == AndroidDialogResult.YES && GooglePlayManager.Instance.deviceGoogleAccountList.Count > 0) {
 			GooglePlayConnection.Instance.Connect(GooglePlayManager.Instance.deviceGoogleAccountList[GooglePlayManager.Instance.deviceGoogleAccountList.Count - 1]);
 		}
 	}

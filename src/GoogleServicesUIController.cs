@@ -20,6 +20,9 @@ public class GoogleServicesUIController : UIController {
 
     private void OnDisable() {
         GooglePlayManager.OnPlayerDataRecived -= ListenPlayer;
+        if (GooglePlayManager.Instance.player != null) {
+            GooglePlayManager.Instance.player.SmallPhotoLoaded -= SetIcon;
+        }
     }
 
     /// <summary>

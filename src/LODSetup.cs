@@ -24,9 +24,9 @@ public class LODSetup : MonoBehaviour
         for (int i = 0; i < lods.Length; i++)
         {
             lods[i] = new LOD();
-            // Every renderer becomes its own LOD level with the same threshold. With CULL_PERCENTS
-            // 0.05 and 5 renderers, each level gets 0.01.
-            lods[i].screenRelativeTransitionHeight = CULL_PERCENTS / rends.Length;
+            // Every renderer becomes its own LOD level, the thresholds falling in even steps from
+            // CULL_PERCENTS. With 0.05 and 5 renderers the levels get 0.05, 0.04, ... 0.01.
+            lods[i].screenRelativeTransitionHeight = CULL_PERCENTS * (rends.Length - i) / rends.Length;
             lods[i].renderers = new Renderer[] { rends[i] };
         }
 

@@ -86,8 +86,8 @@ public class ResolutionManager : SingletonMonoBehaviour<ResolutionManager>
     {
         slider.maxValue = _width.MaxValue;
         slider.minValue = _width.MinValue;
-        // The slider maps to a 0..1 fraction of the width range.
-        _width.Percents = slider.value;
+        // The slider's value is the width in pixels.
+        _width.CurrentValue = slider.value;
         UpdateResolution();
     }
 }

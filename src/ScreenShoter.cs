@@ -69,7 +69,7 @@ public class ScreenShoter : MonoBehaviour
     {
         foreach (var spaceshipmovementse in ObjectsToCapture)
         {
-            spaceshipmovementse.SetActive(spaceshipmovementse == go ? true : false);   
+            if (spaceshipmovementse != null) spaceshipmovementse.SetActive(spaceshipmovementse == go ? true : false);   
         }
     }
     

@@ -23,9 +23,9 @@ public class SimpleNavMeshController : MonoBehaviour
             return;
         }
 
-        // The mask 1<<shift picks one area bit; the default of -1 shifts by 31 in C#, so it
-        // selects only the top area bit. The search radius is 10 units.
-        if (NavMesh.SamplePosition(_targeTranform.position, out _navHit, 10f, 1<<shift))
+        // The mask 1<<shift picks one area bit; the default of -1 searches all areas. The search
+        // radius is 10 units.
+        if (NavMesh.SamplePosition(_targeTranform.position, out _navHit, 10f, shift < 0 ? NavMesh.AllAreas : 1<<shift))
         {
             _agent.SetDestination(_navHit.position);
         }

@@ -55,9 +55,9 @@ public class WaterManager : MonoBehaviour
 
         if (Time.time < delay + 0.3f)
         {
-            delay = Time.time;
             return;
         }
+        delay = Time.time;
 
         if (positionToSpawn != null)
         for (int i = 0; i < positionToSpawn.Length; i++)

@@ -242,6 +242,8 @@ public static partial class Jobs
         ((Toggle)control("Auto")).isOn = false;
         ((Slider)control("Resolution")).value = 0.5f;
         Console.WriteLine($"resolution slider at 0.5: {Screen.width}x{Screen.height}");
+        ((Slider)control("Resolution")).value = 1280;
+        Console.WriteLine($"resolution slider at 1280: {Screen.width}x{Screen.height}");
         ((Button)control("Play")).Press();
         Console.WriteLine("Play: " + string.Join(", ", GameUIManager.Instance.Controllers.Select(c => c.Controller.name + " active=" + c.Controller.gameObject.activeSelf)));
     }

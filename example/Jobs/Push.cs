@@ -33,7 +33,7 @@ public static partial class Jobs
         FirebaseRemoteConfigController controller = null;
         EngineHost.Build(() => controller = new GameObject("RemoteConfig").AddComponent<FirebaseRemoteConfigController>());
         EngineHost.Step();
-        for (int i = 0; i < 500 && EngineHost.GetField(controller, "_fetch") != null; i++) Thread.Sleep(10);
+        for (int i = 0; i < 500 && EngineHost.GetField(controller, "_fetch") != null; i++) { Thread.Sleep(10); EngineHost.Step(); }
         return controller;
     }
 

@@ -224,7 +224,7 @@ public static partial class Jobs
         for (int p = 0; p + 1 < points.Length; p += 2)
         {
             water.FollowTransform.position = new Vector3(points[p], 0, points[p + 1]);
-            EngineHost.Step();
+            EngineHost.Run(0.5f);
             var cells = water.positionToSpawn.SelectMany(r => r).ToArray();
             Console.WriteLine($"follow {V(water.FollowTransform.position)}: {cells.Count(c => c.go)} water and {cells.Count(c => c.ground)} ground tiles");
             for (int i = 0; i < cells.Length; i++)
@@ -259,13 +259,17 @@ public static partial class Jobs
         ScreenShoter shoter = null;
         AnimatorSpeed speed = null;
         var prefab = EngineHost.BuildAsset(() => new GameObject("Boat"));
+        GameObject house = null;
+        EngineHost.RegisterScene("Village", () => house = new GameObject("House"));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Village", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        EngineHost.Step();
         EngineHost.Build(() =>
         {
             lod = new GameObject("Rock").AddComponent<LODSetup>();
             EngineHost.SetField(lod, "_lodGroup", lod.gameObject.AddComponent<LODGroup>());
             for (int i = 0; i < 4; i++) new GameObject("Rock_LOD" + i).AddComponent<MeshRenderer>().transform.SetParent(lod.transform);
             shoter = new GameObject("ScreenShoter").AddComponent<ScreenShoter>();
-            shoter.ObjectsToCapture = new[] { prefab, new GameObject("House") };
+            shoter.ObjectsToCapture = new[] { prefab, null, house };
             speed = new GameObject("Bird").AddComponent<AnimatorSpeed>();
             speed.gameObject.AddComponent<Animator>();
             EngineHost.SetField(speed, "speed", 2.5f);
@@ -283,6 +287,7 @@ public static partial class Jobs
         foreach (var file in Directory.GetFiles(Application.persistentDataPath, "*.PNG").OrderBy(f => f))
             Console.WriteLine($"file {Path.GetFileName(file)} ({new FileInfo(file).Length} bytes)");
 
+        Console.WriteLine($"animator speed at run time: {speed.GetComponent<Animator>().speed}");
         speed.OnValidate();
         Console.WriteLine($"animator speed after validate: {speed.GetComponent<Animator>().speed}");
 

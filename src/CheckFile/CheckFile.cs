@@ -26,11 +26,15 @@ namespace CheckFile {
                     _tryToGetAdsFile = true;
 
                     if (Directory.Exists(ADV_FILE_FOLDER)) {
-                        foreach (string fileNames in Directory.GetFiles(ADV_FILE_FOLDER)) {
-                            if (fileNames.Contains(ExtraAdsFileName)) {
-                                _adsFileExist = true;
-                                return _adsFileExist;
+                        try {
+                            foreach (string fileNames in Directory.GetFiles(ADV_FILE_FOLDER)) {
+                                if (fileNames.Contains(ExtraAdsFileName)) {
+                                    _adsFileExist = true;
+                                    return _adsFileExist;
+                                }
                             }
+                        } catch (UnauthorizedAccessException ex) {
+                            Console.WriteLine(ex);
                         }
                     }
 

@@ -9,11 +9,14 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
-        /// <summary>The whole world is walkable here: the nearest point is the point itself.</summary>
+        public const int AllAreas = -1;
+
+        /// <summary>The whole world is walkable here, all of it in the Walkable area (area 0, the area a mesh is
+        /// baked with): a mask that holds that area finds the point itself; any other finds nothing.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit { position = sourcePosition };
-            return true;
+            return (areaMask & 1) != 0;
         }
     }
 

@@ -173,6 +173,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedBalanceFileKeepsTheOldVersionSoTheNextStartDownloadsAgain()
+        {
+            ContentServer.Write(_server, 3, _bundle, null, "a.db", "b.db");
+            string missing = _server + BalanceLoader.FINAL_BALANCE_PATH.Substring(ServerManager.ActiveServer.Length) + "b.db";
+            File.Move(missing, missing + ".away");
+
+            Assert.True(LoadBalance(out _));
+            Assert.Equal(0, PlayerPrefs.GetInt(BalanceLoader.DOWNLOADED_CONFIG_VERSION_KEY));
+
+            File.Move(missing + ".away", missing);
+            Assert.True(LoadBalance(out _));
+            Assert.True(File.Exists(Path.Combine(DataPath, "b.db")));
+            Assert.Equal(3, PlayerPrefs.GetInt(BalanceLoader.DOWNLOADED_CONFIG_VERSION_KEY));
+        }
+
+        [Fact]
         public void BalanceSkipsAFileNameOutsideTheDataFolder()
         {
             ContentServer.Write(_server, 3, _bundle, null, "../outside.db", "ok.db");

@@ -57,7 +57,7 @@ namespace Game.Tests
             EngineHost.Run(0.1f);
             Assert.True(GooglePlayConnection.Instance.IsConnected);
             Assert.Contains("[PlayGames] signed in: b@gmail.com", _log);
-            Assert.Equal((2, 2), (_succeeded, callbacks));
+            Assert.Equal((2, 1), (_succeeded, callbacks));
 
             s.Panel.SetActive(true);
             s.Close.Press();
@@ -73,7 +73,7 @@ namespace Game.Tests
             s.Connect.Press();
             EngineHost.Run(0.1f);
             Assert.Equal("Connection failed with code: 7", s.Label.text);
-            Assert.False(s.Panel.gameObject.activeSelf);
+            Assert.True(s.Panel.gameObject.activeSelf);
             Assert.Equal(0, _succeeded);
         }
 

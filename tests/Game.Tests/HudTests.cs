@@ -198,7 +198,8 @@ namespace Game.Tests
             Assert.Equal((1555, 874), (Screen.width, Screen.height));
             Control<Toggle>("Auto").isOn = false;
             Control<Slider>("Resolution").value = 0.25f;
-            Assert.Equal(960, Screen.width);
+            Control<Slider>("Resolution").value = 1280;
+            Assert.Equal((1280, 720), (Screen.width, Screen.height));
 
             EngineHost.UnloadScenes();
             Assert.False(Control<Toggle>("Sound").isOn);

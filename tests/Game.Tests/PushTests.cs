@@ -47,7 +47,12 @@ namespace Game.Tests
         public void ASuccessfulFetchActivatesSavesAndAnswersTheFetchedValues()
         {
             Publish("{\"greeting\": \"hello\", \"level\": 3}");
+            int? savedOn = null;
+            Application.LogCallback onLog = (message, stack, type) => { if (message.StartsWith("[RemoteConfig] -> Save")) savedOn = Environment.CurrentManagedThreadId; };
+            Application.logMessageReceived += onLog;
             Jobs.StartRemoteConfig();
+            Application.logMessageReceived -= onLog;
+            Assert.Equal(Environment.CurrentManagedThreadId, savedOn);
             Assert.Equal(LastFetchStatus.Success, FirebaseRemoteConfig.Info.LastFetchStatus);
             Assert.Equal("hello", FirebaseRemoteConfigController.GetString("greeting"));
             Assert.Equal("3", FirebaseRemoteConfigController.GetString("level"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -97,6 +98,22 @@ namespace Game.Tests
             EngineHost.Run(0.1f);
             foreach (var file in local) Assert.Equal(file.Value, File.ReadAllBytes(file.Key));
             Assert.False(s.LoaderPanel.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ALoadAfterAFailedOneAnswersItsOwnCallback()
+        {
+            Jobs.SetUpDevice(new[] { "a@gmail.com" });
+            GooglePlayConnection.Instance.Connect();
+            EngineHost.Run(0.1f);
+            var answered = new List<string>();
+            CloudServicesManager.Instance.LoadData("Notes", r => answered.Add("first"));
+            EngineHost.Run(0.1f);
+            CloudServicesManager.Instance.SaveData("Notes", "text");
+            EngineHost.Run(0.1f);
+            CloudServicesManager.Instance.LoadData("Notes", r => answered.Add("second"));
+            EngineHost.Run(0.1f);
+            Assert.Equal(new[] { "second" }, answered);
         }
 
         [Fact]

@@ -133,11 +133,11 @@ namespace Game.Tests
             tile.transform.position += Vector3.up;
 
             water.FollowTransform.position = new Vector3(1245, 0, 590);
-            EngineHost.Step();
+            EngineHost.Run(0.5f);
             Assert.Equal(before[0] + Vector3.up, tile.transform.position);
 
             water.FollowTransform.position = new Vector3(1480, 0, 567);
-            EngineHost.Step();
+            EngineHost.Run(0.5f);
             Assert.Equal(before[0] + new Vector3(300, 0, 0), tile.transform.position);
         }
 
@@ -150,10 +150,14 @@ namespace Game.Tests
             Jobs.RunContextMenu(lod, "SetUp");
             var lods = lod.GetComponent<LODGroup>().GetLODs();
             Assert.Equal(new[] { "LOD0", "LOD1", "LOD2", "LOD3" }, lods.Select(l => l.renderers.Single().name));
-            Assert.All(lods, l => Assert.Equal(0.0125f, l.screenRelativeTransitionHeight, 5));
+            Assert.Equal(new[] { 0.05f, 0.0375f, 0.025f, 0.0125f }, lods.Select(l => l.screenRelativeTransitionHeight));
 
             var shoter = new GameObject("Shoter").AddComponent<ScreenShoter>();
-            shoter.ObjectsToCapture = new[] { new GameObject("House") };
+            GameObject house = null;
+            EngineHost.RegisterScene("Village", () => house = new GameObject("House"));
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Village", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            EngineHost.Step();
+            shoter.ObjectsToCapture = new[] { null, house };
             Jobs.RunContextMenu(shoter, "Take Screen");
             Jobs.RunContextMenu(shoter, "Start Capture");
             EngineHost.Run(0.5f, 0.1f);
@@ -167,8 +171,11 @@ namespace Game.Tests
             var speed = new GameObject("Bird").AddComponent<AnimatorSpeed>();
             EngineHost.SetField(speed, "speed", 2.5f);
             speed.gameObject.AddComponent<Animator>();
-            speed.OnValidate();
+            EngineHost.Step();
             Assert.Equal(2.5f, speed.GetComponent<Animator>().speed);
+            EngineHost.SetField(speed, "speed", 3f);
+            speed.OnValidate();
+            Assert.Equal(3f, speed.GetComponent<Animator>().speed);
 
             int raised = 0;
             System.Action count = () => raised++;
