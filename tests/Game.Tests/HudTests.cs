@@ -7,6 +7,7 @@ using GALMEZA.Game.Person;
 using GALMEZA.Game.Person.Equip;
 using GALMEZA.Game.Person.Equip.UI;
 using GALMEZA.Game.UI;
+using GALMEZA.Portable.Pool;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -86,6 +87,10 @@ namespace Game.Tests
             Assert.NotSame(hands.RightHand, bow.transform.parent);
             Assert.Equal(0, hands.Animator.GetFloat("AttackState"));
             Assert.Equal(0, hands.Animator.GetInteger("EquipedHand"));
+
+            // A second null weapon returns nothing more to the pool: two bows spawn as two models.
+            hands.EquipWeapon(null);
+            Assert.NotSame(SmartPool.Instance.Spawn("Items/Bow"), SmartPool.Instance.Spawn("Items/Bow"));
         }
 
         List<string> BuildUse(out SmartUseUIController menu)

@@ -78,9 +78,7 @@ namespace GALMEZA.Game.Person.Equip
 
             var prefabName = string.Empty;
 			foreach (string t in tirs) {
-		        // Contains, not StartsWith, yet Substring removes the prefix's length from the
-		        // start, so a prefix found mid-name cuts the wrong characters.
-		        if (weapon.Name.Contains (t)) {
+		        if (weapon.Name.StartsWith (t, StringComparison.Ordinal)) {
 			        prefabName = weapon.Name.Substring (t.Length);
 			        break;
 		        }
