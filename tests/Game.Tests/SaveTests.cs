@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -49,17 +50,25 @@ namespace Game.Tests
         public void RespawnTimerDespawnsUntilItsTimeAndARockWithoutRespawnStaysGone()
         {
             SaveController.GlobalSaveId = 0;
-            foreach (var m in Jobs.LoadIsland(1)) m.Save(0);
-            var island = Jobs.LoadIsland(1);
-            foreach (var m in island) m.Load(0);
-            Assert.All(island, m => Assert.False(m.gameObject.activeSelf));
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                // Saved under one culture, loaded under another.
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                foreach (var m in Jobs.LoadIsland(1)) m.Save(0);
+                CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+                var island = Jobs.LoadIsland(1);
+                foreach (var m in island) m.Load(0);
+                Assert.All(island, m => Assert.False(m.gameObject.activeSelf));
 
-            Thread.Sleep(1100);
-            island = Jobs.LoadIsland(1);
-            foreach (var m in island) m.Load(0);
-            Assert.True(island[0].gameObject.activeSelf);
-            Assert.False(SaveController.HasKey("Island101", 0));
-            Assert.False(island[1].gameObject.activeSelf);
+                Thread.Sleep(1100);
+                island = Jobs.LoadIsland(1);
+                foreach (var m in island) m.Load(0);
+                Assert.True(island[0].gameObject.activeSelf);
+                Assert.False(SaveController.HasKey("Island101", 0));
+                Assert.False(island[1].gameObject.activeSelf);
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using UnityEngine;
 using GALMEZA.Portable.Singletons;
 using GALMEZA.Portable.Pool;
 using System;
+using System.Globalization;
 using GALMEZA.Game.Environment;
 
 namespace GALMEZA.Game.SaveLoadModule
@@ -44,8 +45,9 @@ namespace GALMEZA.Game.SaveLoadModule
                 Debug.LogWarning("[RespawnModule] Save Not Initialized " + this.gameObject.name);
                 return;
             }
-            // Stores the moment it may respawn, RespawnTime seconds from now, as text.
-            string value = TimeManager.CurrentDateTime.AddSeconds(RespawnTime).ToString();
+            // Stores the moment it may respawn, RespawnTime seconds from now, as round-trip text
+            // that reads back the same under any culture.
+            string value = TimeManager.CurrentDateTime.AddSeconds(RespawnTime).ToString("o", CultureInfo.InvariantCulture);
             Debug.Log("[RespawnModule] -> Save " + this.gameObject.name + _handlerId);
             Debug.Log("[RespawnModule] -> Save " + _handlerId);
             Debug.Log("[RespawnModule] -> Respawn Time " + value);
@@ -69,7 +71,10 @@ namespace GALMEZA.Game.SaveLoadModule
                 return;
             }
 
-            DateTime respawnTime = DateTime.Parse(strRespawmTime);
+            DateTime respawnTime;
+            // A time saved before the round-trip form is read in the device's culture, as it was written.
+            if (!DateTime.TryParseExact(strRespawmTime, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out respawnTime))
+                respawnTime = DateTime.Parse(strRespawmTime);
             // Before the saved time it stays despawned; afterwards the key is removed so it
             // appears again.
             if (DateTime.Compare(TimeManager.CurrentDateTime, respawnTime) <= 0)
