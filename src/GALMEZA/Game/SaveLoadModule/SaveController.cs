@@ -25,6 +25,12 @@ namespace GALMEZA.Game.SaveLoadModule
 
         public const string locationFileName = "Location";
         /// <summary>
+        /// 99 is the slot used until a slot is chosen. Static initializers run in textual order,
+        /// so this one comes before locationKeys, which reads it.
+        /// </summary>
+        static int _globalSaveId = 99;
+
+        /// <summary>
         /// Built when the class loads with the default slot; GlobalSaveId replaces it on slot
         /// change.
         /// </summary>
@@ -70,8 +76,9 @@ namespace GALMEZA.Game.SaveLoadModule
 
         void OnApplicationPause(bool state)
         {
-            // Saves on resume from pause, only after at least one timed save has run.
-            if (!state)
+            // Saves on going to the background, where the system may kill the app, only after at
+            // least one timed save has run.
+            if (state)
                 if (IsSessionSaved)
                     SaveAll(GlobalSaveId);
         }
@@ -191,10 +198,9 @@ namespace GALMEZA.Game.SaveLoadModule
                 go.name = obj.ObjectName;
 
                 BuildObject buildObject = go.GetComponent<BuildObject>();
-                // One spawned object without BuildObject stops the loop, so later entries are not
-                // loaded.
+                // A spawned object without BuildObject is skipped; later entries are still loaded.
                 if (buildObject == null)
-                    return;
+                    continue;
                 InstanceSave buildObjectInstance = buildObject.InstanceSave;
                 if (buildObjectInstance != null)
                 {
@@ -310,11 +316,6 @@ namespace GALMEZA.Game.SaveLoadModule
             }
         }
 
-        /// <summary>
-        /// 99 is the slot used until a slot is chosen.
-        /// </summary>
-        static int _globalSaveId = 99;
-
         public static void DeleteSave()
         {
             for (int i = 0; i < 4; i++)
@@ -326,7 +327,10 @@ namespace GALMEZA.Game.SaveLoadModule
         public static void DeleteSave(int slotID)
         {
             if (IsSaveExist(slotID))
+            {
                 File.Delete(GetPath() + keysFileName + slotID);
+                File.Delete(GetPath() + locationFileName + slotID);
+            }
         }
     }
 
