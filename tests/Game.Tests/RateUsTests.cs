@@ -23,7 +23,7 @@ namespace Game.Tests
             Application.logMessageReceived += log;
             try { Assert.True(Jobs.LoadLevelForRateUs()); }
             finally { Application.logMessageReceived -= log; }
-            Assert.Contains("[Analytics] page RateUs: None", logs);
+            Assert.Single(logs, l => l == "[Analytics] page RateUs: None");
 
             Jobs.PressRateUs("Later");
             Assert.Equal(RateUsState.Later, Jobs.StoredRateUsAnswer);

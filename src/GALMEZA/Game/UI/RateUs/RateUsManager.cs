@@ -81,11 +81,12 @@ namespace GALMEZA.Game.UI.RateUs
         }
 
         /// <summary>
-        /// Every scene load is a chance to show the window once cooldown has passed.
+        /// Every scene load but the window's own is a chance to show the window once cooldown has
+        /// passed.
         /// </summary>
         void OnSceneLoadedHandler(Scene scene, LoadSceneMode loadMode)
         {
-            if (IsInited)
+            if (IsInited && scene.name != "RateUsWindow")
                 Show();
         }
 
