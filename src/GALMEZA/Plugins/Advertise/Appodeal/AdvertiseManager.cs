@@ -85,7 +85,8 @@ namespace GALMEZA.Plugins.Advertise.Appodeal {
         //---- Init ----//
 
         private void Initialize() {
-            if (IsAdsDisabled) { return; }
+            // With ads off only the rewarded video is set up: a reward waiting still lets it through.
+            if (IsAdsDisabled) { _avalibleTypes = Appodeal.REWARDED_VIDEO; }
 
             Appodeal.disableNetwork("inmobi");
             Appodeal.disableNetwork("vungle");
