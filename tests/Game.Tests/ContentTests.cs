@@ -214,6 +214,8 @@ namespace Game.Tests
             Assert.True(Jobs.Pump(() => rock != null));
             Assert.Equal("Rock", rock.name);
             Assert.True(pool.IsSpawned(rock));
+
+            Assert.Equal(Quaternion.identity, pool.Spawn(crate, Vector3.one).transform.rotation);
         }
     }
 }

@@ -64,9 +64,11 @@ namespace GALMEZA.Portable.Pool
 
         public void DespawnAll()
         {
+            // Objects destroyed elsewhere are skipped.
             var spawnedObjs = spawned.ToArray();
             foreach (var each in spawnedObjs)
-                this.Despawn(each);
+                if (each != null)
+                    this.Despawn(each);
         }
 
         /// <summary>

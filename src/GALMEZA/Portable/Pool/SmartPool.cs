@@ -99,7 +99,7 @@ namespace GALMEZA.Portable.Pool
         /// If we want to spawn an object, first we want to know if there's an availableObj that we can reuse
         /// the reusable object is stored in the despawned
         /// </summary>
-        public GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation = new Quaternion())
+        public GameObject Spawn(GameObject prefab, Vector3 position, Quaternion? rotation = null)
         {
             if (prefab == null)
             {
@@ -108,9 +108,9 @@ namespace GALMEZA.Portable.Pool
             }
 
             Transform trans = this.Spawn(prefab).transform;
-            // Position and rotation are set in world space.
+            // Position and rotation are set in world space; no rotation gives the identity.
             trans.position = position;
-            trans.rotation = rotation;
+            trans.rotation = rotation ?? Quaternion.identity;
 
             return trans.gameObject;
         }
