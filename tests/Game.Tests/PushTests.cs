@@ -120,6 +120,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASecondControllerTakesOverReadyToSchedule()
+        {
+            var first = Jobs.StartPushController();
+            _push = Jobs.StartPushController();
+            Jobs.StopRemote(first);
+            _push.CreatePush("t", "m", DateTime.Today.AddHours(15));
+            Assert.Single(AndroidNotificationManager.Instance.Scheduled);
+        }
+
+        [Fact]
         public void AFireTimeBefore10MovesTo10()
         {
             _push = Jobs.StartPushController();

@@ -46,8 +46,8 @@ namespace GALMEZA.Portable.Singletons
                 Debug.LogWarning("[" + typeof(T).Name + "] Multiple Singletons!");
                 
                 // With Singleton true, the newer copy replaces the old one, whose component is
-                // destroyed. Otherwise the newcomer destroys its own component. Both paths return
-                // before DontDestroyOnLoad and OnAwake, even for the copy that becomes Instance.
+                // destroyed, and goes on to DontDestroyOnLoad and OnAwake below. Otherwise the
+                // newcomer destroys its own component and returns.
                 if (Singleton)
                 {
                     Debug.LogWarning("[" + typeof(T).Name + "] Set New!");
@@ -58,11 +58,8 @@ namespace GALMEZA.Portable.Singletons
                 {
                     Debug.LogWarning("[" + typeof(T).Name + "] Destroy Copy!");
                     Destroy(this);
+                    return;
                 }
-                
-                
-                
-                return;
             }
 
             if (Singleton)
