@@ -7,9 +7,8 @@ public class AnimatorSpeed : MonoBehaviour
 	{
 		get
 		{
-			// Casting uses Unity's equality, so a destroyed animator also counts as missing and is
-			// looked up again.
-			if ((UnityEngine.Object)this._animator == (UnityEngine.Object)null)
+			// Unity's equality counts a destroyed animator as missing too, so it is looked up again.
+			if (this._animator == null)
 			{
 				this._animator = this.GetComponent<Animator>();
 			}

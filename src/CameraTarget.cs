@@ -52,8 +52,7 @@ public class CameraTarget : MonoBehaviour
 
         NeedPosition = Clamp ? GALMEZA.Patterns.Base.Clamp(_target.position, ClampRoot, ClampSize) : _target.position;
         NeedPosition += Offset;
-        // Scaling by Vector3.one leaves the vector unchanged.
-        var need = Vector3.Scale(NeedPosition, Vector3.one) - (_transform.forward * Hieght.CurrentValue);
+        var need = NeedPosition - (_transform.forward * Hieght.CurrentValue);
         // Lerp with a factor of deltaTime × speed eases toward the goal; at 10 and 60 fps it
         // closes about 17% of the gap each frame.
         _transform.position = Vector3.Lerp(transform.position, need, Time.deltaTime * LerpSpeed);

@@ -7,7 +7,7 @@ public class CloudLoaderUIController : UIController
     {
         get
         {
-            return default(ControllerNames);
+            return ControllerNames.None;
         }
     }
 

@@ -27,20 +27,18 @@ public class SettingsUIController : UIController
     {
         if (soundToggle)
         {
-            // SettingsDefault values are cast. Sound is read as a bool and sensitivity and quality
-            // as floats for the slider.
-            soundToggle.isOn = (bool)AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.Sound;
+            soundToggle.isOn = AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.Sound;
         }
 
         // hintsToggle is never filled here, so it keeps whatever state the scene gives it.
         if (sensitivitySlider)
         {
-            sensitivitySlider.value = (float)AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.Sensitivity;
+            sensitivitySlider.value = AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.Sensitivity;
         }
 
         if (graphicsQualitySlider)
         {
-            graphicsQualitySlider.value = (float)AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.GraphicsQuality;
+            graphicsQualitySlider.value = AutoSingletonMonoBehaviour<SettingsController>.Instance.SettingsDefault.GraphicsQuality;
         }
     }
 
@@ -49,9 +47,9 @@ public class SettingsUIController : UIController
         GALMEZA.Game.UI.GameUIManager.Instance.SetActiveController(GALMEZA.Portable.UI.ControllerNames.LevelController);
     }
 
-    public void SetAutOResolution(Toggle golle)
+    public void SetAutOResolution(Toggle toggle)
     {
-        ResolutionManager.IsAutoEnabled = golle.isOn;
+        ResolutionManager.IsAutoEnabled = toggle.isOn;
     }
 
     /// <summary>

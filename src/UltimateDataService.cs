@@ -115,7 +115,7 @@ public class UltimateDataService
     /// </summary>
     public void InsertOrReplaceCache<T>(T record) where T : new()
     {
-        var table = (List<T>)GetCachedTableOrCreate<T>().ToList();
+        var table = GetCachedTableOrCreate<T>().ToList();
         Connection.InsertOrReplace(record, typeof(T));
         var key = Connection.GetMapping<T>().PK;
         int index = key == null ? -1 : table.FindIndex(x => Equals(key.GetValue(x), key.GetValue(record)));
