@@ -45,9 +45,9 @@ public class BalanceLoader : MonoBehaviour
 
         Debug.Log(path);
 
-        using (var steam = File.Create(path))
+        using (var stream = File.Create(path))
         {
-            steam.Write(jsonBytes, 0, jsonBytes.Length);
+            stream.Write(jsonBytes, 0, jsonBytes.Length);
         }
     }
 

@@ -96,13 +96,13 @@ public class GoogleServicesManager : SingletonMonoBehaviour<GoogleServicesManage
 		}
 
 		AndroidDialog dialog = AndroidDialog.Create("Accounts Loaded", str, "Sign With Last one", "Do Nothing");
-		dialog.ActionComplete += SighDialogComplete;
+		dialog.ActionComplete += SignDialogComplete;
 	}
 
 	/// <summary>
 	/// Signs in with the last account in the list; with no accounts it does nothing.
 	/// </summary>
-	private void SighDialogComplete(AndroidDialogResult res) {
+	private void SignDialogComplete(AndroidDialogResult res) {
 		if(res == AndroidDialogResult.YES && GooglePlayManager.Instance.deviceGoogleAccountList.Count > 0) {
 			GooglePlayConnection.Instance.Connect(GooglePlayManager.Instance.deviceGoogleAccountList[GooglePlayManager.Instance.deviceGoogleAccountList.Count - 1]);
 		}

@@ -47,9 +47,9 @@ public class QuestionManager : Singleton<QuestionManager>
     /// <summary>
     /// The theme string must match a Themes member name, since it is converted to the enum.
     /// </summary>
-    public void SetTheme(string num)
+    public void SetTheme(string theme)
     {
-        OnThemeChange(Base.StringToEnum<Themes>(num));
+        OnThemeChange(Base.StringToEnum<Themes>(theme));
     }
 
     public void SetTheme(Themes theme)

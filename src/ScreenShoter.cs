@@ -67,9 +67,9 @@ public class ScreenShoter : MonoBehaviour
 
     void SetActiveObject(GameObject go)
     {
-        foreach (var spaceshipmovementse in ObjectsToCapture)
+        foreach (var obj in ObjectsToCapture)
         {
-            if (spaceshipmovementse != null) spaceshipmovementse.SetActive(spaceshipmovementse == go ? true : false);   
+            if (obj != null) obj.SetActive(obj == go);
         }
     }
     
@@ -80,7 +80,6 @@ public class ScreenShoter : MonoBehaviour
     {
         // i gives the files the names Screen0.PNG, Screen1.PNG and so on. It is not serialized, so
         // numbering restarts with the component.
-        var path = Application.persistentDataPath + $"/Screen{i}.PNG";
         ScreenCapture.CaptureScreenshot(Application.persistentDataPath + $"/Screen{i}.PNG",superSize);
         i++;
         Debug.Log(Application.persistentDataPath);
