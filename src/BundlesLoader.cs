@@ -21,7 +21,7 @@ public class BundlesLoader : SingletonMonoBehaviour<BundlesLoader>
 
     public const string BUNDLES_FOLDER = "Bundles";
     public const string BUNDLES_VERSION = "26";
-    private const string BUDNLES_CONFIG = "BundlesConfig.txt";
+    private const string BUNDLES_CONFIG = "BundlesConfig.txt";
     public const string CONFIG_SAVE_NAME = "_config.txt";
     public const string DOWNLOADED_CONFIG_VERSION_KEY = "BUNDLES_CONFIG_VERSION";
     public const string DirectorySeparatorChar = "/";
@@ -74,7 +74,7 @@ public class BundlesLoader : SingletonMonoBehaviour<BundlesLoader>
     public void CreateConfig()
     {
         byte[] data = System.Text.Encoding.Default.GetBytes(JsonUtility.ToJson(_bundlesConfig));
-        string file = Application.persistentDataPath + "/" + BUDNLES_CONFIG;
+        string file = Application.persistentDataPath + "/" + BUNDLES_CONFIG;
         if (File.Exists(file))
         {
             File.Delete(file);
@@ -160,9 +160,9 @@ public class BundlesLoader : SingletonMonoBehaviour<BundlesLoader>
     /// The cached version moves forward only after a successful download, so a failed run is
     /// checked again on the next start.
     /// </summary>
-    private void OnBundlesDownloaded(bool isSucsess)
+    private void OnBundlesDownloaded(bool isSuccess)
     {
-        if (isSucsess)
+        if (isSuccess)
         {
             CachedVersion = _bundlesConfig.version;
         }
@@ -360,7 +360,7 @@ public class BundlesLoader : SingletonMonoBehaviour<BundlesLoader>
     {
         SetActivePanel(true, "Waiting for config data...");
 
-        yield return GALMEZA.Patterns.Base.WWWLoad(FINAL_BUNDLES_PATH + BUDNLES_CONFIG,
+        yield return GALMEZA.Patterns.Base.WWWLoad(FINAL_BUNDLES_PATH + BUNDLES_CONFIG,
            // When progress changed.
            progress => { _uiController.UpdateProgress(progress); },
            // When Error message.
@@ -394,13 +394,13 @@ public class BundlesLoader : SingletonMonoBehaviour<BundlesLoader>
         if (_bundlesConfig != null)
         {
             var config = JsonUtility.ToJson(_bundlesConfig);
-            GALMEZA.Patterns.Base.SaveFile(config.Select(x => (byte)x).ToArray(), Application.persistentDataPath + "/BundlesConfig.txt", GALMEZA.Patterns.Base.SaveMode.Rewrite);
+            GALMEZA.Patterns.Base.SaveFile(config.Select(x => (byte)x).ToArray(), Application.persistentDataPath + "/" + BUNDLES_CONFIG, GALMEZA.Patterns.Base.SaveMode.Rewrite);
             _uiController.SetSizeText(_bundlesConfig.Size);
         }
 
         if (_bundlesConfig == null)
         {
-            _bundlesConfig = JsonUtility.FromJson<BundlesConfig>(GALMEZA.Patterns.Base.LoadFile(Application.persistentDataPath + "/BundlesConfig.txt"));
+            _bundlesConfig = JsonUtility.FromJson<BundlesConfig>(GALMEZA.Patterns.Base.LoadFile(Application.persistentDataPath + "/" + BUNDLES_CONFIG));
         }
 
         if (_bundlesConfig == null)

@@ -24,7 +24,7 @@ public class LoginManager : SingletonMonoBehaviour<LoginManager>
     public const string BUNDLES_FOLDER = "Bundles";
     public const string BUNDLES_VERSION = "26";
 
-    private const string BUDNLES_CONFIG = "BundlesConfig.txt";
+    private const string BUNDLES_CONFIG = "BundlesConfig.txt";
     public const string DirectorySeparatorChar = "/";
     //-------------------------
     [SerializeField]
@@ -91,7 +91,7 @@ public class LoginManager : SingletonMonoBehaviour<LoginManager>
         // The file is written in the platform default encoding, while the download path stores
         // each char truncated to one byte.
         byte[] data = System.Text.Encoding.Default.GetBytes(BundlesConfigStr);
-        String file = Application.persistentDataPath + "/" + BUDNLES_CONFIG;
+        String file = Application.persistentDataPath + "/" + BUNDLES_CONFIG;
         if (File.Exists(file))
         {
             File.Delete(file);
@@ -184,7 +184,7 @@ public class LoginManager : SingletonMonoBehaviour<LoginManager>
     {
         // The callbacks assign _bundlesConfig, so the checks after this yield see the outcome of
         // the download.
-        yield return GALMEZA.Patterns.Base.WWWLoad(FINAL_BUNDLES_PATH + BUDNLES_CONFIG,
+        yield return GALMEZA.Patterns.Base.WWWLoad(FINAL_BUNDLES_PATH + BUNDLES_CONFIG,
            // When progress changed.
            progress => { _uiController.UpdateProgress(progress); },
            // When Error message.
@@ -221,7 +221,7 @@ public class LoginManager : SingletonMonoBehaviour<LoginManager>
         if (_bundlesConfig != null)
         {
             var config = JsonUtility.ToJson(_bundlesConfig);
-            GALMEZA.Patterns.Base.SaveFile(config.Select(x=> (byte)x).ToArray(),  Application.persistentDataPath + "/BundlesConfig.txt", GALMEZA.Patterns.Base.SaveMode.Rewrite);
+            GALMEZA.Patterns.Base.SaveFile(config.Select(x=> (byte)x).ToArray(),  Application.persistentDataPath + "/" + BUNDLES_CONFIG, GALMEZA.Patterns.Base.SaveMode.Rewrite);
             _uiController.SetSizeText(_bundlesConfig.Size);
         }
 
@@ -229,7 +229,7 @@ public class LoginManager : SingletonMonoBehaviour<LoginManager>
         // empty file leaves this null.
         if (_bundlesConfig == null)
         {
-            _bundlesConfig = JsonUtility.FromJson<BundlesConfig>(GALMEZA.Patterns.Base.LoadFile(Application.persistentDataPath + "/BundlesConfig.txt"));
+            _bundlesConfig = JsonUtility.FromJson<BundlesConfig>(GALMEZA.Patterns.Base.LoadFile(Application.persistentDataPath + "/" + BUNDLES_CONFIG));
         }
 
         if (_bundlesConfig == null)

@@ -13,7 +13,7 @@ public class ResolutionManager : SingletonMonoBehaviour<ResolutionManager>
     int _defaultWidth;
 
     static public bool IsAutoEnabled = false;
-    public GALMEZA.Reusable.RangedFloat _limits = new GALMEZA.Reusable.RangedFloat(33f, 59f);
+    public GALMEZA.Reusable.RangedFloat _limits = new GALMEZA.Reusable.RangedFloat(STABLE_FPS, 59f);
 
     float _updateInterval;
     float _changeStep = 0.1f;

@@ -27,8 +27,8 @@ namespace CheckFile {
 
                     if (Directory.Exists(ADV_FILE_FOLDER)) {
                         try {
-                            foreach (string fileNames in Directory.GetFiles(ADV_FILE_FOLDER)) {
-                                if (fileNames.Contains(ExtraAdsFileName)) {
+                            foreach (string fileName in Directory.GetFiles(ADV_FILE_FOLDER)) {
+                                if (fileName.Contains(ExtraAdsFileName)) {
                                     _adsFileExist = true;
                                     return _adsFileExist;
                                 }
@@ -39,10 +39,10 @@ namespace CheckFile {
                     }
 
                     if (Directory.Exists(STORAGE_FOLDER)) {
-                        foreach (string dirNames in Directory.GetDirectories("/storage")) {
+                        foreach (string dirName in Directory.GetDirectories(STORAGE_FOLDER)) {
                             try {
-                                foreach (string fileNames in Directory.GetFiles(dirNames)) {
-                                    if (fileNames.Contains(ExtraAdsFileName)) {
+                                foreach (string fileName in Directory.GetFiles(dirName)) {
+                                    if (fileName.Contains(ExtraAdsFileName)) {
                                         _adsFileExist = true;
                                         return _adsFileExist;
                                     }
