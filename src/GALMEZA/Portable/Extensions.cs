@@ -22,7 +22,7 @@ namespace GALMEZA.Portable
                 // Squared distances keep the same order as real distances without a square root.
                 // Ties keep the earliest point because the comparison is strict.
                 currentDist = (destination - dots[index]).sqrMagnitude;
-                if (currentDist < (double)min)
+                if (currentDist < min)
                 {
                     min = currentDist;
                     closestIndex = index;
@@ -49,7 +49,7 @@ namespace GALMEZA.Portable
             // An empty list gives null without touching any element.
             if (source.Count == 0)
             {
-                return null as T;
+                return null;
             }
 
             var min = Mathf.Infinity;
@@ -58,7 +58,7 @@ namespace GALMEZA.Portable
             for (int index = 0; index < source.Count; ++index)
             {
                 currentDist = (destination - source[index].transform.position).sqrMagnitude;
-                if (currentDist < (double)min)
+                if (currentDist < min)
                 {
                     min = currentDist;
                     closestIndex = index;
@@ -66,7 +66,7 @@ namespace GALMEZA.Portable
             }
             if (closestIndex < 0)
             {
-                return null as T;
+                return null;
             }
 
             return source[closestIndex];
@@ -82,7 +82,7 @@ namespace GALMEZA.Portable
             for (int index = 0; index < source.Length; ++index)
             {
                 currentDist = (destination - source[index].transform.position).sqrMagnitude;
-                if (currentDist < (double)min)
+                if (currentDist < min)
                 {
                     min = currentDist;
                     closestIndex = index;
@@ -90,7 +90,7 @@ namespace GALMEZA.Portable
             }
             if (closestIndex < 0)
             {
-                return null as T;
+                return null;
             }
             else
             {
@@ -139,8 +139,7 @@ namespace GALMEZA.Portable
             }
 
             // Empty input returns a default RaycastHit whose collider is null.
-            RaycastHit hit = new RaycastHit();
-            return index >= 0 ? hits[index] : hit;
+            return index >= 0 ? hits[index] : new RaycastHit();
         }
 
         #region PathFinding

@@ -1,4 +1,3 @@
-using GALMEZA.Game.Cutscenes;
 using System;
 using UnityEngine;
 

@@ -36,7 +36,6 @@ namespace GALMEZA.Game.SaveLoadModule
         /// </summary>
         public static BinSaveToFile locationKeys = new BinSaveToFile(LoadPath + locationFileName + GlobalSaveId);
 
-        [SerializeField]
         public const float SAVE_RATE = 90;
 
         public const string BACKUP_POSTFIX = "_Backup";

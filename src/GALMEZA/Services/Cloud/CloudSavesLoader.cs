@@ -3,6 +3,8 @@ using System.IO;
 using GALMEZA.Portable.Singletons;
 using UnityEngine;
 using GALMEZA.Portable.UI;
+using GALMEZA.Game.SaveLoadModule;
+using GALMEZA.Game.DataBase;
 
 namespace GALMEZA.Services.Cloud
 {
@@ -23,16 +25,16 @@ namespace GALMEZA.Services.Cloud
             saveFiles = new Dictionary<string, string>
             {
                 {
-                 $"SaveSlot{GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId}",
-                 GALMEZA.Game.SaveLoadModule.SaveController.LoadPath + $"SaveSlot{GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId}"
+                 $"SaveSlot{SaveController.GlobalSaveId}",
+                 SaveController.LoadPath + $"SaveSlot{SaveController.GlobalSaveId}"
                 },
                 {
-                 "Location" + GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId,
-                 GALMEZA.Game.SaveLoadModule.SaveController.LoadPath + $"Location{GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId}"
+                 "Location" + SaveController.GlobalSaveId,
+                 SaveController.LoadPath + $"Location{SaveController.GlobalSaveId}"
                 },
                 {
-                 "GameUltimate" + GALMEZA.Game.SaveLoadModule.SaveController.GlobalSaveId,
-                 $"{Application.persistentDataPath}/{GALMEZA.Game.DataBase.DataBaseManager.gameDataBaseName}"
+                 "GameUltimate" + SaveController.GlobalSaveId,
+                 $"{Application.persistentDataPath}/{DataBaseManager.gameDataBaseName}"
                 }
             };
             
@@ -53,12 +55,12 @@ namespace GALMEZA.Services.Cloud
         {
             Initialize();
             GoogleServicesManager.OnConnectionSucseed += Load;
-            GALMEZA.Game.SaveLoadModule.SaveController.OnSaveIdChange += Initialize;
+            SaveController.OnSaveIdChange += Initialize;
         }
 
         public void OnDisable()
         {
-            GALMEZA.Game.SaveLoadModule.SaveController.OnSaveIdChange -= Initialize;
+            SaveController.OnSaveIdChange -= Initialize;
             GoogleServicesManager.OnConnectionSucseed -= Load;
         }
 
@@ -83,7 +85,7 @@ namespace GALMEZA.Services.Cloud
             Debug.Log("[CloudSavesLoader] -> Load");
             foreach (KeyValuePair<string, string> file in saveFiles)
             {
-                Debug.Log($"[CloudSavesLoader] -> Exists" + file.Value + File.Exists(file.Value));
+                Debug.Log("[CloudSavesLoader] -> Exists" + file.Value + File.Exists(file.Value));
                 if (!File.Exists(file.Value))
                 {
                     if (uiController)

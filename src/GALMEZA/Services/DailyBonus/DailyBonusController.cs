@@ -59,14 +59,13 @@ namespace GALMEZA.Services.DailyBonus
         {
             get
             {
-                int c = SafePlayerPrefs.GetInt(CURRENT_DAY_PREFS_NAME, 0);
-                return c;
+                return SafePlayerPrefs.GetInt(CURRENT_DAY_PREFS_NAME, 0);
             }
             private set
             {
                 // The event fires only when the stored value actually changes, so NextDay(0)
                 // raises nothing.
-                bool needUpdate = !(CurrentDay == value);
+                bool needUpdate = CurrentDay != value;
                 Debug.Log(" Set Current Day: " + value);
 
                 SafePlayerPrefs.SetInt(CURRENT_DAY_PREFS_NAME, value);

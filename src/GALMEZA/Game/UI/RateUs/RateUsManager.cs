@@ -122,7 +122,7 @@ namespace GALMEZA.Game.UI.RateUs
         private bool IsCooldowned()
         {
             // True only after the cooldown instant; false while TimeManager is not ready.
-            return IsInited && System.DateTime.Compare(TimeManager.CurrentDateTime, _cooldownTime) > 0;
+            return IsInited && DateTime.Compare(TimeManager.CurrentDateTime, _cooldownTime) > 0;
         }
     }
 }

@@ -1,4 +1,3 @@
-using GALMEZA.Plugins.Advertise.Appodeal;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
