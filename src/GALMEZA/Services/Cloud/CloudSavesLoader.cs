@@ -25,12 +25,12 @@ namespace GALMEZA.Services.Cloud
             saveFiles = new Dictionary<string, string>
             {
                 {
-                 $"SaveSlot{SaveController.GlobalSaveId}",
-                 SaveController.LoadPath + $"SaveSlot{SaveController.GlobalSaveId}"
+                 SaveController.keysFileName + SaveController.GlobalSaveId,
+                 SaveController.LoadPath + SaveController.keysFileName + SaveController.GlobalSaveId
                 },
                 {
-                 "Location" + SaveController.GlobalSaveId,
-                 SaveController.LoadPath + $"Location{SaveController.GlobalSaveId}"
+                 SaveController.locationFileName + SaveController.GlobalSaveId,
+                 SaveController.LoadPath + SaveController.locationFileName + SaveController.GlobalSaveId
                 },
                 {
                  "GameUltimate" + SaveController.GlobalSaveId,

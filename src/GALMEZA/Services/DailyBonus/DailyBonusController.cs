@@ -117,12 +117,11 @@ namespace GALMEZA.Services.DailyBonus
             // 00:00.
             time.StartTime = new DateTime(date.Year, date.Month, date.Day).AddDays(delta);
 
-            // Deleted before creating, so only one reminder is pending. 24 * 60 * 60 = 86400, the
-            // seconds in a day.
+            // Deleted before creating, so only one reminder is pending, a day from now.
             _notification.Delete();
             _notification.Create(title: "Take your gift!",
                                  message: "There is something interesting for You!",
-                                 seconds: 24 * 60 * 60);
+                                 seconds: AutoSavingNotification.DAY_LONG_SECONDS);
 
             AddDay(delta);
         }
