@@ -47,7 +47,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LoadingShowsThePanelMovesTheProgressAndRunsOnFinite()
+        public void LoadingShowsThePanelMovesTheProgressAndRunsOnFinish()
         {
             bool finished = false, shown = false;
             float progress = 0;

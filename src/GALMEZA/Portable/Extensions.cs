@@ -104,14 +104,14 @@ namespace GALMEZA.Portable
         public static Vector3 Nearest(this Vector3[] dots, Vector3 target)
         {
             float dist = Mathf.Infinity;
-            float curentDist = Mathf.Infinity;
+            float currentDist = Mathf.Infinity;
             int index = -1;
             for (int i = 0; i < dots.Length; i++)
             {
-                curentDist = (target - dots[i]).sqrMagnitude;
-                if (curentDist < dist)
+                currentDist = (target - dots[i]).sqrMagnitude;
+                if (currentDist < dist)
                 {
-                    dist = curentDist;
+                    dist = currentDist;
                     index = i;
                 }
             }
@@ -125,15 +125,15 @@ namespace GALMEZA.Portable
         public static RaycastHit Nearest(this RaycastHit[] hits, Vector3 target)
         {
             float dist = Mathf.Infinity;
-            float curentDist = Mathf.Infinity;
+            float currentDist = Mathf.Infinity;
             int index = -1;
 
             for (int i = 0; i < hits.Length; i++)
             {
-                curentDist = (target - hits[i].point).sqrMagnitude;
-                if (curentDist < dist)
+                currentDist = (target - hits[i].point).sqrMagnitude;
+                if (currentDist < dist)
                 {
-                    dist = curentDist;
+                    dist = currentDist;
                     index = i;
                 }
             }

@@ -60,8 +60,8 @@ namespace GALMEZA.Game.SaveLoadModule
             if (_handlerId == 0 || string.IsNullOrEmpty(Scene))
                 return;
 
-            string strRespawmTime = SaveController.GetKey<string>(Scene + _handlerId, saveId);
-            if (string.IsNullOrEmpty(strRespawmTime))
+            string strRespawnTime = SaveController.GetKey<string>(Scene + _handlerId, saveId);
+            if (string.IsNullOrEmpty(strRespawnTime))
                 return;
 
             // A saved entry with respawn off means the object was collected and stays gone.
@@ -73,8 +73,8 @@ namespace GALMEZA.Game.SaveLoadModule
 
             DateTime respawnTime;
             // A time saved before the round-trip form is read in the device's culture, as it was written.
-            if (!DateTime.TryParseExact(strRespawmTime, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out respawnTime))
-                respawnTime = DateTime.Parse(strRespawmTime);
+            if (!DateTime.TryParseExact(strRespawnTime, "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out respawnTime))
+                respawnTime = DateTime.Parse(strRespawnTime);
             // Before the saved time it stays despawned; afterwards the key is removed so it
             // appears again.
             if (DateTime.Compare(TimeManager.CurrentDateTime, respawnTime) <= 0)

@@ -78,9 +78,9 @@ namespace GALMEZA.Game.UI
         IEnumerator DrowFailIndication()
         {
             // The original colour is saved so the fade returns to it over 1 second.
-            var temp = tintImage.color;
+            var originalColor = tintImage.color;
             tintImage.color = _lowColor;
-            yield return Base.ColorFade(tintImage, temp, 1f);
+            yield return Base.ColorFade(tintImage, originalColor, 1f);
             _drowFailIndication = null;
         }
 

@@ -38,7 +38,7 @@ namespace GALMEZA.Portable.Pool
         {
             // Reuses the first live despawned object with the pool's name, or else instantiates a
             // new one. For a fresh instance, the Remove below does nothing.
-            GameObject reusedObject = Find(prefab, despawned) ?? AddewObject(prefab);
+            GameObject reusedObject = Find(prefab, despawned) ?? AddNewObject(prefab);
  
             despawned.Remove(reusedObject);
             spawned.Add(reusedObject);
@@ -53,13 +53,13 @@ namespace GALMEZA.Portable.Pool
             return source.FirstOrDefault(obj => obj.name == prefab.name);
         }
 
-        public void Despawn(GameObject prefab)
+        public void Despawn(GameObject go)
         {
             // The object is deactivated before it is reparented under root.
-            prefab.SetActive(false);
-            despawned.Add(prefab);
-            spawned.Remove(prefab);
-            prefab.transform.SetParent(root);
+            go.SetActive(false);
+            despawned.Add(go);
+            spawned.Remove(go);
+            go.transform.SetParent(root);
         }
 
         public void DespawnAll()
@@ -118,7 +118,7 @@ namespace GALMEZA.Portable.Pool
         /// </summary>
         /// <param name="go"></param>
         /// <returns></returns>
-        GameObject AddewObject(GameObject go)
+        GameObject AddNewObject(GameObject go)
         {
             if (go == null)
             {
@@ -136,7 +136,7 @@ namespace GALMEZA.Portable.Pool
         /// </summary>
         /// <param name="go"></param>
         /// <returns></returns>
-        T AddewObject<T>(T go) where T : MonoBehaviour
+        T AddNewObject<T>(T go) where T : MonoBehaviour
         {
             var reused = GameObject.Instantiate(prefab).GetComponent<T>();
             reused.gameObject.name = this.poolName;

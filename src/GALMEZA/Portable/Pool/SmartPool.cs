@@ -41,13 +41,13 @@ namespace GALMEZA.Portable.Pool
 
             return this.Spawn(resObj);
         }
-        public void SpawnAsync(string resourcesPath, Action<GameObject> onFinite, string assetBundleName = "game_resources")
+        public void SpawnAsync(string resourcesPath, Action<GameObject> onFinish, string assetBundleName = "game_resources")
         {
-            // The path gets the "Assets/ResourcesBundles/" prefix. onFinite receives the spawned
+            // The path gets the "Assets/ResourcesBundles/" prefix. onFinish receives the spawned
             // instance, or null when the loaded object is null.
             AssetBundleManager.LoadAssetAsync<GameObject>(assetBundleName, "Assets/ResourcesBundles/" + resourcesPath, (GameObject loadedObject) => 
             {
-                onFinite(this.Spawn(loadedObject));
+                onFinish(this.Spawn(loadedObject));
             });
         }
 
@@ -151,29 +151,29 @@ namespace GALMEZA.Portable.Pool
             return trans.gameObject;
         }
 
-        public void Despawn(GameObject prefab)
+        public void Despawn(GameObject go)
         {
-            if (prefab == null)
+            if (go == null)
             {
                 Debug.LogError("TRY TO DESPAWN NULL");
                 return;
             }
             // An object with no matching pool gets a new pool and goes straight into its despawned
             // list, so it is reused on the next spawn of that name.
-            var targetPool = FindTargetPool(prefab) ?? AddPool(prefab);
+            var targetPool = FindTargetPool(go) ?? AddPool(go);
 
-            targetPool.Despawn(prefab);
+            targetPool.Despawn(go);
         }
-        public void Despawn(GameObject prefab, float time)
+        public void Despawn(GameObject go, float time)
         {
             // WaitForSeconds uses scaled time, so a zero Time.timeScale holds the despawn back.
             // The coroutine runs on this manager, not on the object.
-            StartCoroutine(DespCor(prefab, time));
+            StartCoroutine(DespCor(go, time));
         }
-        IEnumerator DespCor(GameObject prefab, float time)
+        IEnumerator DespCor(GameObject go, float time)
         {
             yield return new WaitForSeconds(time);
-            Despawn(prefab);
+            Despawn(go);
         }
         /// <summary>
         /// Despawn all from all pools

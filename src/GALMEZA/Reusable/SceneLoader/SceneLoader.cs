@@ -20,11 +20,11 @@ namespace GALMEZA.Reusable.SceneLoader
         /// One-shot handler. Once loadingScene has loaded, it caches the SceneLoader found there,
         /// unsubscribes itself and clears isLoading so that a later miss can load the scene again.
         /// </summary>
-        static UnityAction<Scene, LoadSceneMode> _contentManagerLoaded       = (sc, mode) => {
+        static UnityAction<Scene, LoadSceneMode> _sceneLoaded                = (sc, mode) => {
                                                                                    if (sc.name ==
                                                                                        Name )
                                                                                    {
-                                                                                       SceneManager.sceneLoaded -= _contentManagerLoaded;
+                                                                                       SceneManager.sceneLoaded -= _sceneLoaded;
                                                                                        _instance = FindObjectOfType<SceneLoader>();
                                                                                        Debug.LogWarning("[SceneLoader] Instance Loading Scene Finished!");
                                                                                        isLoading = false;
@@ -54,7 +54,7 @@ namespace GALMEZA.Reusable.SceneLoader
                 if (_instance == null && !isLoading)
                                       {
                                           isLoading                        = true;
-                                          SceneManager.sceneLoaded         += _contentManagerLoaded;
+                                          SceneManager.sceneLoaded         += _sceneLoaded;
                                           SceneManager.LoadScene(Name, LoadSceneMode.Additive);
                                           Debug.LogWarning($"[SceneLoader] Instance Loading Scene : {Name}");
                                       }
@@ -74,13 +74,13 @@ namespace GALMEZA.Reusable.SceneLoader
             foreach (var scene in scenesToLoad) Instance.LoadSceneAsync(scene);
         }
 
-        public static IEnumerator Loading(string sceneToLoad, Action OnFinite = null)
+        public static IEnumerator Loading(string sceneToLoad, Action OnFinish = null)
         {
             while (Instance == null) yield return null;
             Instance.LoadSceneAsync(sceneToLoad);
-            // Waits only for this scene, not for the whole queue, before running OnFinite.
+            // Waits only for this scene, not for the whole queue, before running OnFinish.
             yield return new WaitUntil(() => SceneManager.GetSceneByName(sceneToLoad).isLoaded);
-            if (OnFinite != null) OnFinite();
+            if (OnFinish != null) OnFinish();
         }
 
         /// <summary>
@@ -133,12 +133,12 @@ namespace GALMEZA.Reusable.SceneLoader
         }
 
         /// <summary>
-        /// Synchronous load that bypasses the queue. OnFinite runs right after the call, while
+        /// Synchronous load that bypasses the queue. OnFinish runs right after the call, while
         /// Unity finishes a LoadScene only on the next frame.
         /// </summary>
         public void LoadScene(string         sceneName,
                               LoadSceneMode  mode = LoadSceneMode.Additive,
-                              Action         OnFinite = null)
+                              Action         OnFinish = null)
         {
             if (string.IsNullOrEmpty(sceneName))
                                           {
@@ -150,7 +150,7 @@ namespace GALMEZA.Reusable.SceneLoader
                                                    if (_scenesToLoad.All(x => x.sceneName != sceneName))
                                                          {
                                                              SceneManager.LoadScene(sceneName, mode);
-                                                             if (OnFinite != null) OnFinite();
+                                                             if (OnFinish != null) OnFinish();
                                                          }
                                                    else Debug.LogWarning("Scene " + sceneName + "is already loading");
                                                }

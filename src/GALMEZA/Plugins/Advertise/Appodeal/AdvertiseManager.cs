@@ -36,7 +36,7 @@ namespace GALMEZA.Plugins.Advertise.Appodeal {
 
         [SerializeField] private string appKey = "PLACE KEY HERE";
 
-        private int _avalibleTypes = Appodeal.NON_SKIPPABLE_VIDEO | Appodeal.REWARDED_VIDEO | Appodeal.INTERSTITIAL;
+        private int _availableTypes = Appodeal.NON_SKIPPABLE_VIDEO | Appodeal.REWARDED_VIDEO | Appodeal.INTERSTITIAL;
 
         private readonly string[] _adsLevels = new string[] {
         "NONE"
@@ -86,13 +86,13 @@ namespace GALMEZA.Plugins.Advertise.Appodeal {
 
         private void Initialize() {
             // With ads off only the rewarded video is set up: a reward waiting still lets it through.
-            if (IsAdsDisabled) { _avalibleTypes = Appodeal.REWARDED_VIDEO; }
+            if (IsAdsDisabled) { _availableTypes = Appodeal.REWARDED_VIDEO; }
 
             Appodeal.disableNetwork("inmobi");
             Appodeal.disableNetwork("vungle");
             
-            Appodeal.initialize(appKey, _avalibleTypes);
-            Appodeal.cache(_avalibleTypes);
+            Appodeal.initialize(appKey, _availableTypes);
+            Appodeal.cache(_availableTypes);
 
             SetActiveListeneers(true);
 
